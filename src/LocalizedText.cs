@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LocalizedText : MonoBehaviour
+{
+
+    public string key;
+
+    Text text;
+
+    void Start()
+    {
+        text = GetComponent<Text>();
+        LocalizationManager.OnLanguageChange += SetText;
+        TransitionManager.OnTransitionStart += Unsubscribe;
+
+        SetText();
+    }
+
+    void SetText()
+    {
+        string resPath = LocalizationManager.instance.GetLocalizedValue(key);
+        // A missing key yields missing_loc rather than null, so that marker is what gets shown.
+        if (resPath != null)
+        {
+            text.text = resPath;
+        }
+
+    }
+
+    void Unsubscribe()
+    {
+        // Both handlers are detached once a transition starts, so the static events keep no
+        // reference to this object afterwards.
+        LocalizationManager.OnLanguageChange -= SetText;
+        TransitionManager.OnTransitionStart -= Unsubscribe;
+    }
+}
