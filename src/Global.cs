@@ -104,8 +104,8 @@ public class Global : MonoBehaviour {
         Hashtable bestPlays = new Hashtable();
         Hashtable latestPlays = new Hashtable();
         // Both saves are built from the same two Hashtable objects.
-        freshSaveData = new SaveData(bestPlays, latestPlays, SkinName.Classic, SkinName.Classic, SkinName.Classic, 0f, 0f, 0f, 0f, 0f, 0f, userID, string.Empty);
-        currentSaveData = new SaveData(bestPlays, latestPlays, SkinName.Classic, SkinName.Classic, SkinName.Classic, 0f, 0f, 0f, 0f, 0f, 0f, userID, string.Empty);
+        freshSaveData = new SaveData(bestPlays, latestPlays, SkinName.Classic, SkinName.Classic, SkinName.Classic, 0, 0, 0, 0, 0, 0, userID, string.Empty);
+        currentSaveData = new SaveData(bestPlays, latestPlays, SkinName.Classic, SkinName.Classic, SkinName.Classic, 0, 0, 0, 0, 0, 0, userID, string.Empty);
     }
 
     /// <summary>

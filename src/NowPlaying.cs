@@ -57,7 +57,7 @@ public class NowPlaying : MonoBehaviour
 
         // Both coroutines are restarted together so an old end trigger cannot start a second song
         // mid-track.
-        currentFadeTo = StartCoroutine(FadeTo(bs.songBPM, bs.songOffset, bs.song));
+        currentFadeTo = StartCoroutine(FadeTo(bs.songBPM, (float)bs.songOffset, bs.song));
         currentSongEndTrigger = StartCoroutine(SongEndTrigger(bs.song.length));
         
     }

@@ -46,7 +46,7 @@ public class ObjectPooler : MonoBehaviour
         return null;
     }
 
-    public static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, Transform parent)
+    public static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, Transform parent = null)
     {
         if (poolDic.ContainsKey(prefab.name))
         {

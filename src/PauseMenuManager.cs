@@ -317,7 +317,7 @@ public class PauseMenuManager : MonoBehaviour
                 {
                     // The cursor is only freed for keyboard and mouse; with a controller it stays
                     // hidden and locked.
-                    if (InputControl.Instance.GetInputState() == eInputState.kbm)
+                    if (InputControl.Instance.GetInputState() == eInputState.Mouse)
                     {
                         Cursor.visible = true;
                         Cursor.lockState = CursorLockMode.None;

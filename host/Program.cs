@@ -1,0 +1,40 @@
+// The start: a console program that does the Unity player's part. Usage:
+//   dotnet run --project host -- [dataFolder] [--scene MainMenu|GameScene|LevelEditor] [--level Levels/file.txt] [--frames N]
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string dataFolder = Path.Combine(Directory.GetCurrentDirectory(), "GameData");
+            string scene = "MainMenu", level = null;
+            int frames = 3000;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--scene") scene = args[++i];
+                else if (args[i] == "--level") level = args[++i];
+                else if (args[i] == "--frames") frames = int.Parse(args[++i]);
+                else dataFolder = args[i];
+            }
+
+            Boot.Start(dataFolder);
+            Debug.Log("Data folder: " + Path.GetFullPath(dataFolder));
+            if (level != null)
+            {
+                // Straight into a level, as the menu hands it on.
+                Level l = LevelLogic.ImportLevel(Path.GetFileName(level), File.ReadAllText(Path.Combine(Path.GetFullPath(dataFolder), level)));
+                l.type = LevelType._community;
+                SongsArray.currentLevel = l;
+            }
+            SceneManager.LoadScene(scene);
+            int ran = Engine.Run(frames);
+            Debug.Log("Stopped after " + ran + " frames (" + Time.unscaledTime.ToString("0.00") + " s) in scene " + SceneManager.GetActiveScene().name);
+            return Debug.errorCount == 0 ? 0 : 1;
+        }
+    }
+}

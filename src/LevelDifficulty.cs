@@ -1,0 +1,1 @@
+public enum LevelDifficulty { _default, _easy, _medium, _hard }

@@ -1,0 +1,1 @@
+public enum NotifColors { _red, _green, _orange, _purple }

@@ -1,0 +1,1 @@
+public enum NotifSprites { _cross, _tick, _quaver, _discord, _bookInterrogation }

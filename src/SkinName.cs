@@ -1,0 +1,1 @@
+public enum SkinName { Classic, Crimson, Emerald, Golden }

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.EventSystems.UIBehaviour (headless engine stub): the MonoBehaviour base of UI components.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void OnEnable() { }
+        protected virtual void OnDisable() { }
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.JsonUtility: public fields of [Serializable] types, through System.Text.Json.
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+        public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
+        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for UnityEngine.Rendering.PostProcessing's ParameterOverride, FloatParameter and BoolParameter (headless engine stub: holds values).
+using System;
+
+namespace UnityEngine.Rendering.PostProcessing
+{
+    [Serializable]
+    public abstract class ParameterOverride
+    {
+        public bool overrideState;
+        internal ParameterOverride Copy() { return (ParameterOverride)MemberwiseClone(); }
+    }
+
+    [Serializable]
+    public class ParameterOverride<T> : ParameterOverride
+    {
+        public T value;
+
+        public ParameterOverride() : this(default(T), false) { }
+        public ParameterOverride(T value) : this(value, false) { }
+        public ParameterOverride(T value, bool overrideState) { this.value = value; this.overrideState = overrideState; }
+
+        public void Override(T x) { overrideState = true; value = x; }
+
+        public static implicit operator T(ParameterOverride<T> prop) { return prop.value; }
+    }
+
+    [Serializable] public sealed class FloatParameter : ParameterOverride<float> { }
+    [Serializable] public sealed class BoolParameter : ParameterOverride<bool> { }
+}

@@ -1,0 +1,74 @@
+// Stand-in for UnityEngine.SceneManagement: scenes are built by builders that the host registers by name.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
+        public bool IsValid() { return name != null; }
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
+        static readonly List<string> order = new List<string>();
+        static Scene active;
+        static readonly List<KeyValuePair<string, AsyncOperation>> pending = new List<KeyValuePair<string, AsyncOperation>>();
+
+        public static event UnityAction<Scene, Scene> activeSceneChanged;
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+        /// <summary>Registers the code that builds a scene's objects (the host's part of the player).</summary>
+        public static void Register(string name, Action builder)
+        {
+            if (!builders.ContainsKey(name)) order.Add(name);
+            builders[name] = builder;
+        }
+
+        public static Scene GetActiveScene() { return active; }
+        public static int sceneCountInBuildSettings { get { return order.Count; } }
+
+        /// <summary>Unloads the scene's objects and builds the named one now.</summary>
+        public static void LoadScene(string name)
+        {
+            Action builder;
+            if (!builders.TryGetValue(name, out builder)) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+            Scene previous = active;
+            Engine.UnloadScene();
+            active = new Scene { name = name, buildIndex = order.IndexOf(name) };
+            Time.LevelLoaded();
+            Engine.Build(builder);
+            if (activeSceneChanged != null) activeSceneChanged(previous, active);
+            if (sceneLoaded != null) sceneLoaded(active, LoadSceneMode.Single);
+        }
+
+        /// <summary>Loads over the next frames: progress stops at 0.9 until allowSceneActivation.</summary>
+        public static AsyncOperation LoadSceneAsync(string name)
+        {
+            if (!builders.ContainsKey(name)) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+            var op = new AsyncOperation();
+            pending.Add(new KeyValuePair<string, AsyncOperation>(name, op));
+            return op;
+        }
+
+        internal static void Update()
+        {
+            foreach (var p in pending.ToArray())
+            {
+                p.Value.progress = 0.9f;
+                if (!p.Value.allowSceneActivation) continue;
+                pending.Remove(p);
+                LoadScene(p.Key);
+                p.Value.Complete();
+            }
+        }
+
+        internal static void Reset() { pending.Clear(); active = new Scene(); activeSceneChanged = null; sceneLoaded = null; }
+    }
+}
