@@ -80,6 +80,7 @@ public class TransitionManager : MonoBehaviour {
     private void Start()
     {
         SceneManager.activeSceneChanged += ObjectPooler.OnSceneChange;
+        SceneManager.activeSceneChanged += OnSceneChange;
         transittion = false;
 
         visual.SetActive(true);
@@ -92,6 +93,11 @@ public class TransitionManager : MonoBehaviour {
     #endregion
 
     #region Public Methods
+
+    private void OnSceneChange(Scene current, Scene next)
+    {
+        transittion = true;
+    }
 
     public void Transition(string scene)
 	{
