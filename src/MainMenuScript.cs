@@ -884,6 +884,7 @@ public class MainMenuScript : MonoBehaviour
     {
         if (active)
         {
+            lockedPanel.SetActive(true);
             if (aircraft == 1)
             {
                 lockedPanel.GetComponentInChildren<Text>().text = LocalizationManager.instance.GetLocalizedValue("locked_ship_reason");
@@ -892,7 +893,6 @@ public class MainMenuScript : MonoBehaviour
             {
                 lockedPanel.GetComponentInChildren<Text>().text = LocalizationManager.instance.GetLocalizedValue("locked_ship_reason");
             }
-            lockedPanel.SetActive(true);
             // Alphas are forced to 0 instantly, then faded to 1 over 0.2 s; the ignoreTimeScale
             // flag keeps the fade running while time is paused.
             lockedPanel.GetComponent<Image>().CrossFadeAlpha(0, 0, true);
@@ -1250,7 +1250,7 @@ public class MainMenuScript : MonoBehaviour
             // Only 16:9, 16:10 and 21:9 modes at 60 Hz are kept; the literals are those ratios as
             // computed in float, so exact equality works only for resolutions whose width/height
             // rounds to the same float (1920/1080 gives 1.7777777).
-            if (aspect == 1.777777671813965f || aspect == 1.600000023841858f || aspect == 2.333333253860474f)
+            if (aspect == 1.7777777910232544f || aspect == 1.600000023841858f || aspect == 2.333333253860474f)
             {
                 if(res.refreshRate == 60)
                 {
