@@ -1249,7 +1249,7 @@ public class MainMenuScript : MonoBehaviour
             float aspect = (float) res.width / (float) res.height;
             // Only 16:9, 16:10 and 21:9 modes at 60 Hz are kept; the literals are those ratios as
             // computed in float, so exact equality works only for resolutions whose width/height
-            // rounds to the same float (1920/1080 gives 1.7777777).
+            // rounds to the same float (1920/1080 gives 1.7777778).
             if (aspect == 1.7777777910232544f || aspect == 1.600000023841858f || aspect == 2.333333253860474f)
             {
                 if(res.refreshRate == 60)
