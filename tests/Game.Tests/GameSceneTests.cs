@@ -84,5 +84,211 @@ namespace Game.Tests
             Assert.True(data.Max() > 0.3f);
             World.NoErrors();
         }
+    
+        [Fact]
+        public void PulsesSpawnOnTheirTicksAndTheLevelClearsWhenNoEnemyIsLeft()
+        {
+            Play.Level("2 4a 6a\n4 1a", difficulty: "Easy");
+            var spawner = Play.Find<EnemiesSpawner>();
+            var metronome = Play.Find<MetronomePro>();
+            World.RunUntil(() => metronome.CurrentTick == 2, 4f);
+            // The warning particles show on the tick before the spawn, in the pulse's lanes.
+            var warnings = Play.All<ParticleSystem>().Where(p => p.name.StartsWith("WarningParticles")).Select(p => p.transform.position.x).OrderBy(x => x);
+            Assert.Equal(new[] { spawner.grid[3].position.x, spawner.grid[5].position.x }, warnings);
+            Assert.Empty(spawner.currentEnemies);
+            World.RunUntil(() => metronome.CurrentTick == 3, 1f);
+            Assert.Equal(new[] { 4, 6 }, spawner.currentEnemies.Select(e => e.GetComponent<Enemy>().lane));
+            Assert.All(spawner.currentEnemies, e => Assert.Equal(spawner.grid[e.GetComponent<Enemy>().lane - 1].position, e.position));
+            Engine.Step(); Engine.Step();
+            // Easy: 10 units a second where they spawn.
+            Assert.All(spawner.currentEnemies, e => Assert.Equal(-10f, e.GetComponent<Rigidbody>().velocity.z, 1));
+            Assert.Single(spawner.currentTrackers);
+
+            World.RunUntil(() => spawner.currentEnemies.Count == 3, 2f);
+            Assert.True(GameManager.gameIsOver);
+            var victory = Play.Field<GameObject>(Play.Find<ScoreManager>(), "victoryPanel");
+            World.RunUntil(() => spawner.currentEnemies.Count == 0, 10f);
+            Assert.False(victory.activeSelf);
+            World.RunUntil(() => victory.activeSelf, 5f);
+            World.NoErrors();
+        }
+
+        [Fact]
+        public void EachEnemyTypeFollowsItsOwnRule()
+        {
+            Play.Level("2 1d 9e\n3 3c 7h\n4 4i\n5 5f\n8 5g");
+            var spawner = Play.Find<EnemiesSpawner>();
+            var score = Play.Find<ScoreManager>();
+            Transform[] grid = spawner.grid;
+            World.RunUntil(() => Play.Find<EnemyAlternator>() != null, 6f);
+
+            // Doors: shots only land while the doors are open, as the door animation's events say.
+            var alternator = Play.Find<EnemyAlternator>();
+            alternator.Hit(1f);
+            Assert.Equal(1f, alternator.health);
+            World.RunUntil(() => alternator.doorIsOpen, 1f);
+            Assert.Contains("OpenDoor", alternator.GetComponent<Animator>().firedTriggers);
+            alternator.Hit(1f);
+            Assert.False(alternator.gameObject.activeSelf);
+
+            // Lane changes: a beat shows the next lane, the next beat moves there, around the ring.
+            var straight = Play.Find<EnemyCircularStraight>();
+            var reverse = Play.Find<EnemyCircularReverse>();
+            World.RunUntil(() => straight.lane == 2 && reverse.lane == 6, 2f);
+            World.RunUntil(() => Mathf.Abs(straight.transform.position.x - grid[1].position.x) < 0.01f, 1f);
+            Assert.Equal(grid[5].position.y, reverse.transform.position.y, 2);
+
+            // Retracting orbs: a hit on the core sends the orbs out to the next lanes; the last orb's death takes the core.
+            var retractor = Play.Find<EnemyRetractor>();
+            World.RunUntil(() => retractor.orbList.Count == 2, 1f);
+            retractor.Hit(1f);
+            World.RunUntil(() => Field<bool>(retractor.orbList[1], "canBeHit"), 1f);
+            Assert.Equal(new[] { grid[7].position.x, grid[8].position.x }, retractor.orbList.Select(o => o.transform.position.x));
+            int kills = Play.Field<int>(score, "totalKills");
+            retractor.orbList[0].Hit(1f);
+            // The other orb comes back: it takes no shot until the core is hit again.
+            Assert.Single(retractor.orbList);
+            retractor.orbList[0].Hit(1f);
+            Assert.Single(retractor.orbList);
+            World.RunUntil(() => retractor.GetComponent<Collider>().enabled, 1f);
+            retractor.Hit(1f);
+            World.RunUntil(() => Field<bool>(retractor.orbList[0], "canBeHit"), 1f);
+            retractor.orbList[0].Hit(1f);
+            World.RunUntil(() => !retractor.gameObject.activeSelf, 1f);
+            Assert.Equal(kills + 1, Play.Field<int>(score, "totalKills"));
+
+            // Splitting: two halves go to two free lanes other than the splitter's.
+            var splitter = Play.Find<EnemySplitter>();
+            splitter.Hit(1f);
+            var halves = Play.All<EnemySplitter_Duplicate>();
+            Assert.Equal(2, halves.Length);
+            Assert.Equal(2, halves.Select(h => h.lane).Distinct().Count());
+            Assert.DoesNotContain(4, halves.Select(h => h.lane));
+            Assert.All(halves, h => Assert.Contains(h.transform, spawner.currentEnemies));
+            World.RunUntil(() => halves.All(h => !h.gameObject.activeSelf || Mathf.Abs(h.transform.position.x - grid[h.lane - 1].position.x) < 0.02f), 2f);
+
+            // The disabler, shot down in the ship's lane, leaves a locker that takes the shield and goes after four beats.
+            var ship = Play.Find<PlayerShip>();
+            World.RunUntil(() => Play.Find<EnemyDisablerLocker>() != null && Play.Find<EnemyDisablerLocker>().transform.parent == null, 8f);
+            var locker = Play.Find<EnemyDisablerLocker>();
+            World.RunUntil(() => ship.shield == 0f, 2f);
+            Assert.Equal(2f, ship.health);
+            World.RunUntil(() => locker == null, 4f);
+
+            // The energy orb takes no shot; reaching the ship it scores and does no harm.
+            var orb = Play.Find<EnemyEnergyOrb>();
+            kills = Play.Field<int>(score, "totalKills");
+            World.RunUntil(() => !orb.gameObject.activeSelf, 8f);
+            Assert.Equal(kills + 1, Play.Field<int>(score, "totalKills"));
+            Assert.Equal(2f, ship.health);
+            World.NoErrors();
+        }
+
+        [Fact]
+        public void TheShipMovesInTheGridFiresOnEachBeatAndUsesItsSpecialAttack()
+        {
+            var skin = ScriptableObject.CreateInstance<Skin>();
+            skin.main1Mat = new Material { name = "Gold" };
+            Play.Level("30 5a");
+            SkinScript.activeSkinShip = skin;
+            Engine.Step();
+            var pc = Play.Find<PlayerController>();
+            Transform[] grid = Play.Field<Transform[]>(pc, "grid");
+            Assert.Equal("Gold", pc.playerShip.GetComponentInChildren<MeshRenderer>().sharedMaterial.name);
+            Play.InputEnabled();
+            Input.SetAxis("Horizontal", 1f);
+            World.RunUntil(() => pc.transform.position == grid[5].position, 1f);
+            Input.SetAxis("VerticalKeyboard", 1f);
+            World.RunUntil(() => pc.transform.position == grid[8].position, 1f);
+            Input.SetAxis("Horizontal", 0f);
+            Input.SetAxis("VerticalKeyboard", 0f);
+            World.RunUntil(() => pc.transform.position == grid[4].position, 1f);
+            Input.PressKey(KeyCode.Keypad1);
+            World.RunUntil(() => pc.transform.position == grid[0].position, 1f);
+
+            // A shot on every beat, homing to the lane the ship aims at.
+            var metronome = Play.Find<MetronomePro>();
+            var sound = Play.Field<AudioSource>(pc.playerShip, "shipAss");
+            int shots = sound.oneShots.Count, tick = metronome.CurrentTick;
+            World.RunUntil(() => metronome.CurrentTick == tick + 3, 2f);
+            Assert.Equal(shots + 3, sound.oneShots.Count);
+            Engine.RunSeconds(0.3f);
+            Assert.Contains(Play.All<Projectile>(), p => Vector2.Distance(p.transform.position, grid[0].position) < 0.05f);
+
+            // Ship 1 launches its mini ships once they are in place; the sweep scores what it meets.
+            var specialNumber = Play.Field<Text>(Play.Find<HUDManager>(), "specialNumber");
+            World.RunUntil(() => Field<bool>(pc.playerShip, "miniShipsInPosition"), 5f);
+            Input.PressKey(KeyCode.Space);
+            World.RunUntil(() => Play.Find<Image>() != null && GameObject.Find("SpecialAttackCanvas(Clone)") != null, 2f);
+            Assert.Equal("0", specialNumber.text);
+
+            // Ship 2 fires one more shot per charge, after the intro.
+            Play.Level("30 5a", ship: 1);
+            Engine.Step();
+            World.RunUntil(() => IntroStuff.introEnded, 3f);
+            Engine.RunSeconds(0.6f);
+            sound = Play.Field<AudioSource>(Play.Find<PlayerShip2>(), "shipAss");
+            shots = sound.oneShots.Count;
+            Input.PressKey(KeyCode.Space);
+            Engine.Step();
+            Assert.Equal(shots + 1, sound.oneShots.Count);
+            Assert.Equal("2", Play.Text(Play.Find<HUDManager>(), "specialNumber"));
+
+            // Ship 3 fires a rocket that locks onto the lane it aims at.
+            Play.Level("30 5a", ship: 2);
+            Engine.Step();
+            World.RunUntil(() => Field<bool>(Play.Find<PlayerShip3>(), "miniShipsInPosition"), 5f);
+            Input.PressKey(KeyCode.Keypad9);
+            Engine.RunSeconds(0.5f);
+            Input.PressKey(KeyCode.Space);
+            World.RunUntil(() => GameObject.Find("RocketSpecial(Clone)") != null, 1f);
+            Transform rocket = GameObject.Find("RocketSpecial(Clone)").transform;
+            World.RunUntil(() => Vector2.Distance(rocket.position, grid[8].position) < 0.02f, 1f);
+            Assert.Equal("2", Play.Text(Play.Find<HUDManager>(), "specialNumber"));
+            World.NoErrors();
+        }
+
+        [Fact]
+        public void ShotsScoreAndEnemiesThatReachTheShipTakeShieldThenHullToGameOver()
+        {
+            Play.Level("4 5a\n6 5a\n10 5b\n14 5b\n18 5b");
+            var score = Play.Find<ScoreManager>();
+            var hud = Play.Find<HUDManager>();
+            World.RunUntil(() => Play.Field<int>(score, "totalKills") == 2, 8f);
+            Assert.Equal("x3", Play.Text(score, "comboText"));
+            World.RunUntil(() => Play.Text(score, "scoreCountText") != "" && Play.Text(score, "scoreCountText") != "0", 1f);
+
+            var ship = Play.Find<PlayerShip>();
+            World.RunUntil(() => ship.shield == 0f, 8f);
+            Assert.Equal("Hull", Play.Text(hud, "shieldName"));
+            Assert.Equal("2", Play.Text(hud, "shieldNumber"));
+            World.RunUntil(() => ship.health == 1f, 3f);
+            Assert.Equal("Critical", Play.Text(hud, "shieldStatus"));
+            World.RunUntil(() => PlayerController.playerIsDead, 3f);
+            Assert.False(Play.Find<MetronomePro>().active);
+            var defeat = Play.Field<GameObject>(score, "defeatPanel");
+            World.RunUntil(() => defeat.activeSelf, 4f);
+            Assert.Equal("Night Drive - Ana", Play.Text(score, "defeatTitleAuthor"));
+            World.RunUntil(() => Time.timeScale == 1f, 1f);
+            World.NoErrors();
+        }
+
+        [Fact]
+        public void AnEnemyPassingTheDestroyerBreaksTheComboAndFlashesItsLane()
+        {
+            Play.Level("4 5a\n6 5a\n8 1a");
+            var score = Play.Find<ScoreManager>();
+            var hud = Play.Find<HUDManager>();
+            World.RunUntil(() => Play.Field<int>(score, "totalKills") == 2, 8f);
+            var marker = Play.Field<GameObject[]>(hud, "enemiesMissedMarkers")[0];
+            World.RunUntil(() => marker.activeSelf, 8f);
+            Assert.Equal(1, Play.Field<int>(score, "totalMisses"));
+            Assert.Equal(1, Play.Field<int>(score, "currentCombo"));
+            Assert.Contains(Play.Field<AudioSource>(hud, "ass").oneShots, s => s.clip.name == "missedEnemy");
+            World.RunUntil(() => Play.Text(score, "comboText") == "x 1", 1f);
+            World.NoErrors();
+        }
+
+        static T Field<T>(object o, string field) { return Play.Field<T>(o, field); }
     }
 }
