@@ -458,6 +458,7 @@ namespace Host
             foreach (string n in new[] { "shipFireSound", "fullscreen", "depthPerception" })
             {
                 var toggle = Inspector.Add<Toggle>(n, settings.transform);
+                toggle.isOn = true;
                 toggle.onValueChanged.AddPersistentListener(p, Upper(n) + "OnValueChanged");
                 p.Set(n == "fullscreen" ? "fullscreenToggle" : n == "depthPerception" ? "depthPerceptionToggle" : n, toggle);
             }

@@ -289,6 +289,72 @@ namespace Game.Tests
             World.NoErrors();
         }
 
+        [Fact]
+        public void AClearedLevelShowsItsStarsAndSavesTheBestPlay()
+        {
+            Level level = Play.Level("4 5a\n6 5a\n8 5a", LevelType._official);
+            Inspector.Add<SteamSync>("SteamSync", null).CloudSync();
+            Engine.Step();
+            var score = Play.Find<ScoreManager>();
+            var victory = Play.Field<GameObject>(score, "victoryPanel");
+            World.RunUntil(() => victory.activeSelf, 15f);
+            Assert.True(Play.Field<GameObject>(score, "victoryMode_Cleared").activeSelf);
+            Assert.Equal(1000000.ToString("N0"), Play.Text(score, "victoryScore"));
+            Assert.Equal("x3", Play.Text(score, "victoryStats_Kills"));
+            var stars = Play.Field<Image[]>(score, "victoryStars");
+            World.RunUntil(() => stars.All(i => i.color == Color.yellow), 2f);
+            Assert.Equal(new[] { "star1", "star2", "star3" }, Play.Find<GameSceneSFX>().GetComponent<AudioSource>().oneShots.Select(o => o.clip.name).Where(n => n.StartsWith("star")));
+
+            Global.currentSaveData = Global.freshSaveData = new SaveData(new System.Collections.Hashtable(), new System.Collections.Hashtable(), SkinName.Classic, SkinName.Classic, SkinName.Classic, 0, 0, 0, 0, 0, 0, Global.userID, "");
+            UnityEngine.Object.FindObjectOfType<SteamSync>().CloudSync();
+            SaveData saved = Global.currentSaveData;
+            Assert.Equal(1000000, (int)saved.ofiHashTable[level.hash]);
+            Assert.Equal(new[] { 3, 1, 1, 1 }, new[] { saved.stars, saved.perfects, saved.clearedTotal, saved.clearedMedium });
+            SteamStats steam = SteamStats.Instance;
+            Assert.Equal(new int?[] { 3, 1, 1, 1 }, new[] { steam.GetStat(SteamEnumStats.API_stars), steam.GetStat(SteamEnumStats.API_perfects),
+                steam.GetStat(SteamEnumStats.API_clears), steam.GetStat(SteamEnumStats.API_medium_clears) });
+            Assert.True(steam.GetAchv(SteamEnumAchv.API_achv_reaching));
+            World.NoErrors();
+
+            // Under one star the panel shows the failed play and nothing is saved.
+            level = Play.Level("4 5a\n6 1a\n8 3a");
+            Inspector.Add<SteamSync>("SteamSync", null).CloudSync();
+            Engine.Step();
+            score = Play.Find<ScoreManager>();
+            victory = Play.Field<GameObject>(score, "victoryPanel");
+            World.RunUntil(() => victory.activeSelf, 15f);
+            Assert.True(Play.Field<GameObject>(score, "victoryMode_Failed").activeSelf);
+            Assert.Equal(Color.red, Play.Field<Text>(score, "victoryScore").color);
+            Assert.False(Global.currentSaveData.comHashTable.ContainsKey(level.hash));
+            Assert.False(File.Exists(Global.saveFilePath));
+        }
+
+        [Fact]
+        public void TheHudTakesItsFrameFromTheAspectAndFollowsTheShip()
+        {
+            Screen.SetResolution(1024, 768, FullScreenMode.Windowed, 60);
+            Play.Level("30 5a");
+            Engine.Step();
+            var hud = Play.Find<HUDManager>();
+            Assert.Equal("Frame4_3", Play.Field<Image>(hud, "frameImage").sprite.name);
+            Screen.SetResolution(2520, 1080, FullScreenMode.Windowed, 60);
+            Play.Level("30 5a", ship: 1);
+            Engine.RunSeconds(0.6f);
+            hud = Play.Find<HUDManager>();
+            Assert.Equal("Frame21_9", Play.Field<Image>(hud, "frameImage").sprite.name);
+            Assert.Equal(new[] { "Shield", "Active", "1", "Ready", "3" }, new[] { "shieldName", "shieldStatus", "shieldNumber", "specialStatus", "specialNumber" }.Select(f => Play.Text(hud, f)));
+            Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow, 60);
+
+            // The blink pair swaps on every beat.
+            var blink = Play.Field<Image>(hud, "hudBlink1").gameObject;
+            var metronome = Play.Find<MetronomePro>();
+            World.RunUntil(() => metronome.CurrentTick == 1, 2f);
+            bool was = blink.activeSelf;
+            World.RunUntil(() => metronome.CurrentTick == 2, 1f);
+            Assert.NotEqual(was, blink.activeSelf);
+            World.NoErrors();
+        }
+
         static T Field<T>(object o, string field) { return Play.Field<T>(o, field); }
     }
 }
