@@ -102,7 +102,9 @@ namespace Game.Tests
             Engine.Step(); Engine.Step();
             // Easy: 10 units a second where they spawn.
             Assert.All(spawner.currentEnemies, e => Assert.Equal(-10f, e.GetComponent<Rigidbody>().velocity.z, 1));
-            Assert.Single(spawner.currentTrackers);
+            // The tracker marks the pulse's lanes (depth perception is on by default).
+            var tracker = spawner.currentTrackers.Single().GetComponent<EnemyTracker>();
+            Assert.Equal(new[] { 3, 5 }, Enumerable.Range(0, 9).Where(i => tracker.lanes[i]));
 
             World.RunUntil(() => spawner.currentEnemies.Count == 3, 2f);
             Assert.True(GameManager.gameIsOver);
@@ -189,7 +191,7 @@ namespace Game.Tests
         {
             var skin = ScriptableObject.CreateInstance<Skin>();
             skin.main1Mat = new Material { name = "Gold" };
-            Play.Level("30 5a");
+            Play.Level("9 9a");
             SkinScript.activeSkinShip = skin;
             Engine.Step();
             var pc = Play.Find<PlayerController>();
@@ -219,8 +221,9 @@ namespace Game.Tests
             var specialNumber = Play.Field<Text>(Play.Find<HUDManager>(), "specialNumber");
             World.RunUntil(() => Field<bool>(pc.playerShip, "miniShipsInPosition"), 5f);
             Input.PressKey(KeyCode.Space);
-            World.RunUntil(() => Play.Find<Image>() != null && GameObject.Find("SpecialAttackCanvas(Clone)") != null, 2f);
+            World.RunUntil(() => GameObject.Find("SpecialAttackCanvas(Clone)") != null, 2f);
             Assert.Equal("0", specialNumber.text);
+            World.RunUntil(() => Play.Field<int>(Play.Find<ScoreManager>(), "totalKills") == 1, 4f);
 
             // Ship 2 fires one more shot per charge, after the intro.
             Play.Level("30 5a", ship: 1);
