@@ -229,5 +229,189 @@ namespace Game.Tests
             Assert.Equal("Tap", F<Text>("tapButtonText").text);
             World.NoErrors();
         }
+
+        static int[] ActiveTicks()
+        {
+            return LevelEditorManager.tickPhysicActiveList.Select(t => t.GetComponent<TickPhysicPrefab>().tickNumber).OrderBy(n => n).ToArray();
+        }
+
+        [Fact]
+        public void ContinueBuildsTheTimelineThatKeysSliderAndPlaybackMove()
+        {
+            Timeline("120", "2", "0");
+
+            // 20 s at 120 BPM after a 2 s delay: 36 ticks, after 4 delay ticks and the row's padding.
+            Assert.Equal(36, LevelEditorManager.tickUIPrefabDic.Count);
+            Assert.Equal(36, LevelEditorManager.tickPhysicPrefabDic.Count);
+            Assert.Equal(8 + 4 + 36 + 8, F<Transform>("tickContainer").childCount);
+            Assert.Equal("35", LevelEditorManager.tickUIPrefabDic[35].GetComponent<TickButtonPrefab>().tickNumberText.text);
+            Assert.Equal(120f, Level.songBPM);
+            Assert.Equal("0:20", Level.songDuration);
+            Assert.False(F<GameObject>("songDetailsMenu").activeSelf);
+            Assert.False(F<Button>("loadSongButton").transform.parent.gameObject.activeSelf);
+            Assert.True(F<Button>("tryLevelButton").isActiveAndEnabled && F<Slider>("slider").isActiveAndEnabled);
+            Assert.Equal("0", F<Text>("editorTickNumberText").text);
+
+            // The arrow keys step the selection, and the row scrolls to keep it in sight; a click selects a tick.
+            Input.SetAxis("HorizontalKeyboard", 1f);
+            Engine.Step();
+            Assert.Equal("1", F<Text>("editorTickNumberText").text);
+            World.RunUntil(() => F<Text>("editorTickNumberText").text == "30", 5f);
+            Input.SetAxis("HorizontalKeyboard", 0f);
+            World.RunUntil(() => LevelEditorManager.tickUIPrefabDic[30].position.x <= 830f, 20f);
+            Assert.True(F<Slider>("slider").value > 0.5f);
+            Click(LevelEditorManager.tickUIPrefabDic[12].GetComponent<Button>());
+            Assert.Equal("12", F<Text>("editorTickNumberText").text);
+
+            // Dragging the slider to the middle moves the tracker there: the ticks at 10 s show, with the time.
+            ed.SliderPointerDown();
+            F<Slider>("slider").value = 0.5f;
+            Engine.RunSeconds(1f);
+            Assert.Equal("0:10", F<Text>("songTimeText").text);
+            Assert.Equal(new[] { 11, 12, 13, 14, 15 }, ActiveTicks());
+            Assert.True(LevelEditorManager.tickPhysicPrefabDic[13].GetComponent<TickPhysicPrefab>().visual.gameObject.activeSelf);
+            Assert.False(LevelEditorManager.tickPhysicPrefabDic[3].GetComponent<TickPhysicPrefab>().visual.gameObject.activeSelf);
+
+            // Space plays from there and pauses; the slider follows the song.
+            Input.PressKey(KeyCode.Space);
+            Engine.RunSeconds(2.1f);
+            Assert.True(F<GameObject>("pauseButton").activeSelf && !F<GameObject>("playButton").activeSelf);
+            Assert.Equal(0.6f, F<Slider>("slider").value, 2);
+            Click(F<GameObject>("pauseButton").GetComponent<Button>());
+            Engine.RunSeconds(1f);
+            Assert.Equal(0.6f, F<Slider>("slider").value, 2);
+            Assert.Equal("0:12", F<Text>("songTimeText").text);
+            World.NoErrors();
+        }
+
+        /// <summary>What tick t shows: each lane's sprite name on its row button ("-" for none), checked against its tracker marker.</summary>
+        static string Shown(int t)
+        {
+            Sprite[] types = F<Sprite[]>("enemyTypeImages");
+            var lanes = LevelEditorManager.tickUIPrefabDic[t].GetComponent<TickButtonPrefab>().images.Select(i => System.Array.IndexOf(types, i.sprite)).ToArray();
+            Transform[] marker = LevelEditorManager.tickPhysicPrefabDic[t].GetComponent<TickPhysicPrefab>().positions;
+            for (int i = 0; i < 9; i++) Assert.Equal(lanes[i] > 0, marker[i].childCount > 0);
+            return string.Concat(lanes.Select(n => n == 0 ? "-" : PulseLogic.EnemyTypeDict(n)));
+        }
+
+        static void Select(int tick) { Click(LevelEditorManager.tickUIPrefabDic[tick].GetComponent<Button>()); }
+        static void Put(int type, int lane)
+        {
+            Click(F<Text>("editorTickNumberText").transform.parent.Find("EnemyType" + type).GetComponent<Button>());
+            Click(F<Image[]>("editorTickImages")[lane - 1].GetComponent<Button>());
+            Engine.Step();
+        }
+
+        static void Keys(params KeyCode[] keys)
+        {
+            foreach (KeyCode k in keys) Input.PressKey(k);
+            Engine.Step();
+            foreach (KeyCode k in keys) Input.ReleaseKey(k);
+        }
+
+        [Fact]
+        public void EnemiesArePlacedReplacedRemovedClearedAndCopiedOnTicks()
+        {
+            Timeline("120", "0", "0");
+            Select(4);
+            Put(1, 1);
+            Put(3, 5);
+            Assert.Equal("a---c----", Shown(4));
+            Assert.Equal(F<Sprite[]>("enemyTypeImages")[3], F<Image[]>("editorTickImages")[4].sprite);
+            Assert.True(F<GameObject[]>("enemyTypeSelectors")[3].activeSelf && !F<GameObject[]>("enemyTypeSelectors")[1].activeSelf);
+
+            Put(13, 5);                      // another type replaces
+            Assert.Equal("a---m----", Shown(4));
+            Put(13, 5);                      // the same type removes
+            Put(0, 1);                       // the empty type removes and never adds
+            Put(0, 2);
+            Assert.Equal("---------", Shown(4));
+
+            Put(2, 9);
+            Put(4, 7);
+            Keys(KeyCode.LeftControl, KeyCode.C);
+            Select(10);
+            Keys(KeyCode.RightControl, KeyCode.V);
+            Assert.Equal("------d-b", Shown(10));
+            Put(1, 1);                       // the copy is its own
+            Assert.Equal("------d-b", Shown(4));
+            Assert.Equal("a-----d-b", Shown(10));
+
+            Keys(KeyCode.Delete);
+            Assert.Equal("---------", Shown(10));
+            Assert.Equal("---------", string.Concat(F<Image[]>("editorTickImages").Select(i => i.sprite == F<Sprite[]>("enemyTypeImages")[0] ? "-" : "x")));
+            Select(4);
+            Assert.Equal("------d-b", Shown(4));
+            Assert.Equal(F<Sprite[]>("enemyTypeImages")[4], F<Image[]>("editorTickImages")[6].sprite);
+            World.NoErrors();
+        }
+
+        static int Notified(string text)
+        {
+            return NotificationManager.Instance.activeNotifications.Count(n => n.GetComponentInChildren<Text>().text == text);
+        }
+
+        /// <summary>Opens the details panel and types the four texts (the panel ignores edits in its first frame, as it fills).</summary>
+        static void Details(string title, string author, string song, string artist)
+        {
+            Click("setDetailsButton");
+            Engine.Step();
+            F<InputField>("levelDetailTitleInput").SubmitText(title);
+            F<InputField>("levelDetailAuthorInput").SubmitText(author);
+            F<InputField>("levelDetailSongNameInput").SubmitText(song);
+            F<InputField>("levelDetailArtistInput").SubmitText(artist);
+        }
+
+        static void Tick(Toggle t) { t.isOn = !t.isOn; }
+
+        [Fact]
+        public void DetailsAreCheckedBeforeSavingAndWrittenIntoTheLevel()
+        {
+            const string refused = "Level Details are not filled! Please fill them to unlock this feature";
+            Timeline("120", "2", "0");
+            Select(3);
+            Put(1, 1);
+            Click("quickSaveButton");
+            Assert.Equal(1, Notified(refused));
+
+            Details("Night Drive", "Ana", "Drive", "The Band");
+            Assert.Equal("drive.wav", F<Text>("levelDetailSongFileName").text);
+            Assert.Equal("0:20", F<Text>("levelDetailDuration").text);
+            Assert.Equal("120", F<Text>("levelDetailBPMInput").text);
+            Assert.False(F<Button>("levelDetailSave").interactable);
+            Click("levelDetailBack");
+            Click("quickSaveButton");
+            Assert.Equal(2, Notified(refused));
+            Assert.Empty(Directory.GetFiles(Global.levelsPath));
+
+            // Cave types are one choice, particles several; difficulty and cave speed come from their controls.
+            Click("setDetailsButton");
+            Engine.Step();
+            Toggle[] types = F<Toggle[]>("levelDetailCaveTypes"), particles = F<Toggle[]>("levelDetailCaveParticles");
+            Click(F<Text>("levelDetailCaveTypesButtonText").GetComponentInParent<Button>());
+            Tick(types[0]);
+            Tick(types[1]);
+            Assert.Equal(new[] { false, true, false }, types.Select(t => t.isOn));
+            Assert.False(F<Button>("levelDetailSave").interactable);
+            Tick(particles[0]);
+            Tick(particles[2]);
+            F<Dropdown>("levelDetailDifficultyInput").value = 2;
+            F<Slider>("levelDetailCaveSpeedSlider").value = 42f;
+            Assert.Equal("Faster", F<Text>("levelDetailCaveSpeedDescription").text);
+            Assert.True(F<Button>("levelDetailSave").interactable);
+            F<InputField>("levelDetailTitleInput").SubmitText("");
+            Assert.False(F<Button>("levelDetailSave").interactable);
+            F<InputField>("levelDetailTitleInput").SubmitText("Night Drive");
+            Assert.True(F<Button>("levelDetailSave").interactable);
+            Click("levelDetailBack");
+
+            Click("quickSaveButton");
+            Engine.Step();
+            Assert.Equal(new[] { "Title: Night Drive", "Author: Ana", "SongFile: drive.wav", "SongName: Drive", "SongArtist: The Band",
+                "Duration: 0:20", "BeatDelay: 2", "BeatOffset: 0", "BPM: 120", "Dificulty: Hard", "CaveSpeed: 42", "CaveTypes: 1",
+                "CaveParticles: 0/2", "EnemiesSpawn: ", "3 1a 2x 3x 4x 5x 6x 7x 8x 9x" },
+                File.ReadAllText(Global.levelsPath + "Night Drive_Quicksave.txt").Split('\n'));
+            World.NoErrors();
+        }
     }
 }
