@@ -127,9 +127,6 @@ namespace Host
             Text songTime = text("SongTime", timeline);
             songTime.transform.position = new Vector3(900f, 0f, 0f);
             time.onValueChanged.AddPersistentListener(editor, "OnSliderValueChange");
-            var lanes = new Image[9];
-            for (int i = 0; i < 9; i++)
-                lanes[i] = button("Lane" + (i + 1), tickEditor, "ButtonEditorEnemyPosition", i + 1).GetComponent<Image>();
             var sprites = new Sprite[EnemyTypes.Length];
             var selectors = new GameObject[EnemyTypes.Length];
             var enemies = new Transform[EnemyTypes.Length];
@@ -141,6 +138,12 @@ namespace Host
                 selectors[i].SetActive(i == 0);
                 type.onClick.AddPersistentListener(editor, "ButtonEnemyType_Selector", selectors[i]);
                 if (i > 0) enemies[i] = Inspector.Prefab("Enemy_" + EnemyTypes[i]).transform;
+            }
+            var lanes = new Image[9];
+            for (int i = 0; i < 9; i++)
+            {
+                lanes[i] = button("Lane" + (i + 1), tickEditor, "ButtonEditorEnemyPosition", i + 1).GetComponent<Image>();
+                lanes[i].sprite = sprites[0];
             }
             editor.Set("playButton", button("Play", timeline, "ButtonPlay", null).gameObject)
                 .Set("pauseButton", button("Pause", timeline, "ButtonPause", null).gameObject)
@@ -174,7 +177,11 @@ namespace Host
                 tick.tickBackground = tick.gameObject.AddComponent<Image>();
                 tick.tickNumberText = text("Number", tick.transform);
                 tick.images = new Image[9];
-                for (int i = 0; i < 9; i++) tick.images[i] = Inspector.Add<Image>("Lane" + (i + 1), tick.transform);
+                for (int i = 0; i < 9; i++)
+                {
+                    tick.images[i] = Inspector.Add<Image>("Lane" + (i + 1), tick.transform);
+                    tick.images[i].sprite = sprites[0];
+                }
                 editor.Set(name, tick.transform);
             }
             editor.Set("tickUIDelayPrefab", Wide(Inspector.Prefab("TickUIDelay")).AddComponent<Image>().transform);

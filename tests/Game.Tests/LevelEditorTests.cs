@@ -413,5 +413,142 @@ namespace Game.Tests
                 File.ReadAllText(Global.levelsPath + "Night Drive_Quicksave.txt").Split('\n'));
             World.NoErrors();
         }
+
+        /// <summary>The save panel's row for a level file.</summary>
+        static SaveFileButton Row(string file)
+        {
+            Engine.Step();
+            return F<Transform>("saveAsButtonContainer").GetComponentsInChildren<SaveFileButton>().FirstOrDefault(r => r.levelName.text == file);
+        }
+
+        static string Outcome()
+        {
+            Transform outcomes = F<Transform>("saveOutcomeContainer");
+            return outcomes.GetChild(outcomes.childCount - 1).GetComponentInChildren<Text>().text;
+        }
+
+        /// <summary>Answers the confirmation panel, which must be asking.</summary>
+        static void Answer(string question, bool yes)
+        {
+            Assert.True(F<GameObject>("checkStuffPanel").activeSelf);
+            Assert.Equal(question, F<Text>("checkStuffQuestionText").text);
+            Click(yes ? "checkStuffYesButton" : "checkStuffNoButton");
+            Engine.Step();
+            Assert.False(F<GameObject>("checkStuffPanel").activeSelf);
+            Engine.Step();
+        }
+
+        [Fact]
+        public void SaveAsAsksBeforeOverwritingQuickSavesAndDeletesAfterConfirmation()
+        {
+            Timeline("120", "2", "0");
+            File.WriteAllText(Global.levelsPath + "old.txt", LevelText);
+            Select(3);
+            Put(1, 1);
+            Put(3, 5);
+            Select(7);
+            Put(13, 9);
+            Details("Night Drive", "Ana", "Drive", "The Band");
+            Tick(F<Toggle[]>("levelDetailCaveTypes")[0]);
+            Tick(F<Toggle[]>("levelDetailCaveParticles")[1]);
+            Click("levelDetailSave");
+            Assert.Equal("Night Drive.txt", F<InputField>("saveAsInput").text);
+            Assert.NotNull(Row("old.txt"));
+
+            string path = Global.levelsPath + "drive.txt";
+            F<InputField>("saveAsInput").SubmitText("drive");
+            Click("saveAsButton");
+            Engine.Step();
+            Assert.Equal("Level saved", Outcome());
+            Assert.NotNull(Row("drive.txt"));
+            Assert.True(SteamStats.Instance.GetAchv(SteamEnumAchv.API_achv_contributor));
+
+            File.WriteAllText(path, "mine");
+            Click("saveAsButton");
+            Engine.Step();
+            Answer("Overwrite it?", false);
+            Assert.Equal("mine", File.ReadAllText(path));
+            Click(Row("drive.txt").saveButton);
+            Engine.Step();
+            Answer("Overwrite it?", true);
+            Assert.Equal("Level overwritten", Outcome());
+
+            // Back in the editor, quick save writes over the same file without asking.
+            Click(F<GameObject>("saveFilePanel").transform.Find("Back").GetComponent<Button>());
+            Click("levelDetailBack");
+            Select(9);
+            Put(2, 2);
+            Click("quickSaveButton");
+            Engine.Step();
+            Assert.False(F<GameObject>("checkStuffPanel").activeSelf);
+            Assert.Equal(1, Notified("<color=#33ff33ff>Level was saved successfully!\nName: </color>drive.txt"));
+
+            // The file imports back to the same level.
+            Level again = LevelLogic.ImportLevel("drive.txt", File.ReadAllText(path));
+            Assert.Equal(new[] { "Night Drive", "Ana", "Drive", "The Band", "drive.wav" }, new[] { again.title, again.author, again.songName, again.songArtist, again.songFile });
+            Assert.Equal(new[] { 3, 7, 9 }, again.pulseList.Select(p => p.spawnTick));
+            Assert.Equal(new[] { new Vector2(1, 1), new Vector2(5, 3) }, again.pulseList[0].pptList);
+            Assert.Equal(LevelLogic.ExportLevel(Level), LevelLogic.ExportLevel(again));
+
+            // Deleting asks first.
+            Click("setDetailsButton");
+            Engine.Step();
+            Click("levelDetailSave");
+            Click(Row("old.txt").removeButton);
+            Engine.Step();
+            Answer("Delete it?", false);
+            Assert.True(File.Exists(Global.levelsPath + "old.txt"));
+            Click(Row("old.txt").removeButton);
+            Engine.Step();
+            Answer("Delete it?", true);
+            Assert.False(File.Exists(Global.levelsPath + "old.txt"));
+            Assert.Equal("Level deleted", Outcome());
+            Assert.Null(Row("old.txt"));
+            World.NoErrors();
+        }
+
+        [Fact]
+        public void TryLevelHandsOnTheLevelAndClipAndTheEditorRebuildsFromThemOnReturn()
+        {
+            Timeline("120", "2", "0");
+            Details("Night Drive", "Ana", "Drive", "The Band");
+            Tick(F<Toggle[]>("levelDetailCaveTypes")[2]);
+            Tick(F<Toggle[]>("levelDetailCaveParticles")[0]);
+            Click("levelDetailBack");
+            Click("tryLevelButton");
+            Assert.Equal(1, Notified("There are no enemies!"));
+            Assert.Null(SongsArray.currentLevel);
+
+            Select(5);
+            Put(6, 4);
+            Level level = Level;
+            AudioClip clip = level.song;
+            Click("tryLevelButton");
+            Assert.Same(level, SongsArray.currentLevel);
+            Assert.Equal(LevelType._levelEditor, level.type);
+            Assert.Same(clip, level.song);
+            Assert.Equal(new[] { 5 }, level.pulseList.Select(p => p.spawnTick));
+            Assert.True(File.Exists(Global.levelsPath + "Night Drive_Quicksave.txt"));
+            World.RunUntil(() => SceneManager.GetActiveScene().name == "GameScene" && !TransitionManager.isTransitioning, 6f);
+
+            // Back to the editor (as the game's pause and end panels go): it opens on the handed level's ticks.
+            TransitionManager.Instance.Transition("LevelEditor");
+            World.RunUntil(() => SceneManager.GetActiveScene().name == "LevelEditor", 6f);
+            Engine.Step();
+            ed = Object.FindObjectOfType<LevelEditorManager>();
+            Assert.Null(SongsArray.currentLevel);
+            Assert.Same(level, Level);
+            Assert.Same(clip, ed.GetComponent<AudioSource>().clip);
+            Assert.Equal(36, LevelEditorManager.tickUIPrefabDic.Count);
+            Assert.Equal("---f-----", Shown(5));
+            Assert.True(F<Button>("tryLevelButton").isActiveAndEnabled && F<Slider>("slider").isActiveAndEnabled);
+            Assert.False(F<Button>("syncButton").gameObject.activeSelf || F<Button>("loadSongButton").transform.parent.gameObject.activeSelf);
+            Select(5);
+            Put(6, 4);
+            Click("quickSaveButton");
+            Engine.Step();
+            Assert.DoesNotContain("\n5 ", File.ReadAllText(Global.levelsPath + "Night Drive_Quicksave.txt"));
+            World.NoErrors();
+        }
     }
 }
