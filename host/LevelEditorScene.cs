@@ -10,7 +10,7 @@ namespace Host
     {
         /// <summary>Enemy letters by type number (PulseLogic): slot 0 is the empty lane.</summary>
         const string EnemyTypes = "-abcdefghijklm";
-        public const int CaveTypes = 3, CaveParticles = 3;
+        public const int CaveTypes = 2, CaveParticles = 3;
 
         public static void Build()
         {
@@ -121,12 +121,14 @@ namespace Host
             // The editor: the timeline (slider, play/pause, time, the tick row) and the tick editor (lanes, enemy types).
             Transform timeline = panel("Timeline", canvas), tickEditor = panel("TickEditor", canvas);
             Slider time = slider("Slider", timeline, 0f, 1f, 0f);
+            time.onValueChanged.AddPersistentListener(editor, "OnSliderValueChange");
             // The tick row is laid out left to right (screen pixels); the song time sits at its right end.
-            Transform tickRow = panel("TickContainer", timeline);
+            var scroll = Inspector.Add<ScrollRect>("TickScroll", timeline);
+            scroll.onValueChanged.AddPersistentListener(editor, "OnScrollRectValueChange");
+            Transform tickRow = scroll.content = Inspector.Add<RectTransform>("TickContainer", scroll.transform);
             tickRow.gameObject.AddComponent<HorizontalLayoutGroup>();
             Text songTime = text("SongTime", timeline);
             songTime.transform.position = new Vector3(900f, 0f, 0f);
-            time.onValueChanged.AddPersistentListener(editor, "OnSliderValueChange");
             var sprites = new Sprite[EnemyTypes.Length];
             var selectors = new GameObject[EnemyTypes.Length];
             var enemies = new Transform[EnemyTypes.Length];
@@ -232,8 +234,7 @@ namespace Host
             saveRow.removeButton = Inspector.Add<Button>("Remove", saveRow.transform);
             GameObject outcome = Inspector.Prefab("SaveOutcome");
             text("Text", outcome.transform);
-            Transform outcomes = panel("Outcomes", save);
-            outcomes.gameObject.AddComponent<RectTransform>();
+            Transform outcomes = Inspector.Add<RectTransform>("Outcomes", save);
             button("Back", save, "SaveAsBackButton", null);
             button("NewLevel", save, "SaveAsNewLevelButton", null);
             button("Exit", save, "SaveAsExitButton", null);

@@ -272,6 +272,14 @@ namespace Game.Tests
             Assert.True(LevelEditorManager.tickPhysicPrefabDic[13].GetComponent<TickPhysicPrefab>().visual.gameObject.activeSelf);
             Assert.False(LevelEditorManager.tickPhysicPrefabDic[3].GetComponent<TickPhysicPrefab>().visual.gameObject.activeSelf);
 
+            // Dragging the row moves the slider with it (the row spans 2430 px from its start to tick 28).
+            ed.BeginDrag();
+            var row = F<Transform>("tickContainer").GetComponentInParent<ScrollRect>();
+            row.Drag(new Vector2(-600f, 0f));
+            Assert.Equal(0.5f + 600f / 2430f, F<Slider>("slider").value, 3);
+            row.Drag(new Vector2(600f, 0f));
+            Assert.Equal(0.5f, F<Slider>("slider").value, 3);
+
             // Space plays from there and pauses; the slider follows the song.
             Input.PressKey(KeyCode.Space);
             Engine.RunSeconds(2.1f);
@@ -391,7 +399,7 @@ namespace Game.Tests
             Click(F<Text>("levelDetailCaveTypesButtonText").GetComponentInParent<Button>());
             Tick(types[0]);
             Tick(types[1]);
-            Assert.Equal(new[] { false, true, false }, types.Select(t => t.isOn));
+            Assert.Equal(new[] { false, true }, types.Select(t => t.isOn));
             Assert.False(F<Button>("levelDetailSave").interactable);
             Tick(particles[0]);
             Tick(particles[2]);
@@ -512,7 +520,7 @@ namespace Game.Tests
         {
             Timeline("120", "2", "0");
             Details("Night Drive", "Ana", "Drive", "The Band");
-            Tick(F<Toggle[]>("levelDetailCaveTypes")[2]);
+            Tick(F<Toggle[]>("levelDetailCaveTypes")[1]);
             Tick(F<Toggle[]>("levelDetailCaveParticles")[0]);
             Click("levelDetailBack");
             Click("tryLevelButton");
