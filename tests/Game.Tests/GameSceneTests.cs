@@ -75,10 +75,10 @@ namespace Game.Tests
             Assert.Equal(5, metronome.CurrentTick);
 
             Play.Level("8 5a", song: "tone.mp3");
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "tone.mp3"), Global.musicPath + "tone.mp3");
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "tone.mp3"), Global.musicPath + "tone.mp3");
             World.RunUntil(() => Play.Music.isPlaying, 2f);
-            Assert.Equal(22050, Play.Music.clip.frequency);
-            Assert.InRange(Play.Music.clip.length, 1.9f, 2.2f);
+            Assert.Equal(16000, Play.Music.clip.frequency);
+            Assert.InRange(Play.Music.clip.length, 3f, 3.2f);
             var data = new float[2000];
             Play.Music.clip.GetData(data, 11025);
             Assert.True(data.Max() > 0.3f);

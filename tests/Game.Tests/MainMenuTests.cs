@@ -355,7 +355,7 @@ namespace Game.Tests
         public void BackInTheMenuTheSaveInMemoryAppliesAtOnceWithoutTheLoadingScreen()
         {
             Menu(folder => Global.currentSaveData.clearedTotal = 5);
-            World.RunUntil(() => Time.time > 5f, 2f);
+            World.RunUntil(() => Time.time > 5f, 5f);
             Global.currentSaveData.stars = 31;
             SceneManager.LoadScene("MainMenu");
             Engine.RunSeconds(0.6f);

@@ -24,6 +24,7 @@ namespace Game.Tests
             Steamworks.SteamClientSettings.Reset();
             RestoreGameStatics();
             Debug.echo = false;
+            UnityEngine.Random.InitState(1);
             string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Host.Boot.Start(folder);
             return folder;
