@@ -516,7 +516,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TryLevelHandsOnTheLevelAndClipAndTheEditorRebuildsFromThemOnReturn()
+        public void TryLevelPlaysTheEditorsLevelAndClipInTheGameAndThePauseMenuReturnsToIt()
         {
             Timeline("120", "2", "0");
             Details("Night Drive", "Ana", "Drive", "The Band");
@@ -539,9 +539,17 @@ namespace Game.Tests
             Assert.True(File.Exists(Global.levelsPath + "Night Drive_Quicksave.txt"));
             World.RunUntil(() => SceneManager.GetActiveScene().name == "GameScene" && !TransitionManager.isTransitioning, 6f);
 
-            // Back to the editor (as the game's pause and end panels go): it opens on the handed level's ticks.
-            TransitionManager.Instance.Transition("LevelEditor");
-            World.RunUntil(() => SceneManager.GetActiveScene().name == "LevelEditor", 6f);
+            // The game plays the editor's level and clip; its enemy comes on tick 5.
+            Assert.Same(level, GameManager.actualLevel);
+            World.RunUntil(() => Play.Music.isPlaying && Play.Find<EnemiesSpawner>().currentEnemies.Count > 0, 8f);
+            Assert.Same(clip, Play.Music.clip);
+            Assert.Equal(4, Play.Find<EnemiesSpawner>().currentEnemies[0].GetComponent<Enemy>().lane);
+
+            // Back to the editor from the pause menu: it opens on the handed level's ticks.
+            Input.PressButton("Start");
+            World.RunUntil(() => PauseMenuManager.pause, 1f);
+            GameObject.Find("ReturnToLevelEditor").GetComponent<Button>().onClick.Invoke();
+            World.RunUntil(() => SceneManager.GetActiveScene().name == "LevelEditor" && !TransitionManager.isTransitioning, 6f);
             Engine.Step();
             ed = Object.FindObjectOfType<LevelEditorManager>();
             Assert.Null(SongsArray.currentLevel);
