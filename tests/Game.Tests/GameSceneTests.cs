@@ -33,17 +33,7 @@ namespace Game.Tests
         }
 
         /// <summary>A 16-bit mono WAV holding a 440 Hz tone.</summary>
-        public static void Wav(string path, float seconds)
-        {
-            int rate = 8000, n = (int)(rate * seconds);
-            using (var w = new BinaryWriter(File.Create(path)))
-            {
-                w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n * 2); w.Write(Encoding.ASCII.GetBytes("WAVEfmt ")); w.Write(16);
-                w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
-                w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n * 2);
-                for (int i = 0; i < n; i++) w.Write((short)(Math.Sin(2 * Math.PI * 440 * i / rate) * 16000));
-            }
-        }
+        public static void Wav(string path, float seconds) { World.Wav(path, seconds, 8000); }
 
         public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
         public static T[] All<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>(); }

@@ -31,16 +31,7 @@ namespace Game.Tests
         static void Click(string field) { Click(F<Button>(field)); }
 
         /// <summary>A silent 8-bit mono WAV written by hand into Music/.</summary>
-        static void Wav(string name, float seconds)
-        {
-            int rate = 1000, n = (int)(seconds * rate);
-            using (var w = new BinaryWriter(File.Create(Global.musicPath + name)))
-            {
-                w.Write("RIFF".ToCharArray()); w.Write(36 + n); w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate); w.Write((short)1); w.Write((short)8);
-                w.Write("data".ToCharArray()); w.Write(n); w.Write(Enumerable.Repeat((byte)128, n).ToArray());
-            }
-        }
+        static void Wav(string name, float seconds) { World.Wav(Global.musicPath + name, seconds, 1000); }
 
         /// <summary>A fresh start (language loaded, as the menu does), then the editor scene.</summary>
         static void Open()

@@ -25,17 +25,7 @@ namespace Game.Tests
         }
 
         /// <summary>A 16-bit mono WAV of a 440 Hz tone.</summary>
-        static void Wav(string path, float seconds)
-        {
-            int rate = 22050, n = (int)(rate * seconds);
-            using (var w = new BinaryWriter(File.Create(path)))
-            {
-                w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * n); w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
-                w.Write("data".ToCharArray()); w.Write(2 * n);
-                for (int i = 0; i < n; i++) w.Write((short)(12000 * Math.Sin(2 * Math.PI * 440 * i / rate)));
-            }
-        }
+        static void Wav(string path, float seconds) { World.Wav(path, seconds, 22050); }
 
         /// <summary>Boots, lets the setup write the data folder and the save, loads the menu and waits out its loading screen.</summary>
         static MainMenuScript Menu(Action<string> setup)

@@ -59,6 +59,19 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(condition, (int)(seconds / Engine.frameStep)), "condition not reached in " + seconds + " s");
         }
 
+        /// <summary>Writes a 16-bit mono WAV file of a 440 Hz tone.</summary>
+        public static void Wav(string path, float seconds, int rate)
+        {
+            int n = (int)(rate * seconds);
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * n); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
+                w.Write("data".ToCharArray()); w.Write(2 * n);
+                for (int i = 0; i < n; i++) w.Write((short)(12000 * Math.Sin(2 * Math.PI * 440 * i / rate)));
+            }
+        }
+
         public static void NoErrors()
         {
             Assert.True(Debug.errorCount == 0, string.Join("\n", Debug.history.FindAll(l => l.StartsWith("Error") || l.StartsWith("Exception"))));
