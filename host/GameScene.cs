@@ -19,9 +19,6 @@ namespace Host
 
         public static void Build()
         {
-            LayerMask.SetLayerName(EnemiesLayer, "Enemies");
-            LayerMask.SetLayerName(PlayerLayer, "Player");
-            LayerMask.SetLayerName(OrbsLayer, "EnemyOrbs");
             // Start runs in creation order: GameManager first, as it sets the level the others read.
             var gm = Inspector.Add<GameManager>("GameManager", null);
             Inspector.Add<EventSystem>("EventSystem", null);

@@ -51,8 +51,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
@@ -71,7 +69,5 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
         public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
         public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

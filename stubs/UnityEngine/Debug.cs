@@ -25,6 +25,5 @@ namespace UnityEngine
         public static void LogError(object message) { errorCount++; Write("Error", message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception e) { errorCount++; Write("Exception", e); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
     }
 }

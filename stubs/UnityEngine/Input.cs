@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
-        static readonly HashSet<string> heldButtons = new HashSet<string>();
         static readonly HashSet<string> pressedButtons = new HashSet<string>();
         static readonly HashSet<int> pressedMouse = new HashSet<int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
@@ -27,19 +26,17 @@ namespace UnityEngine
         /// <summary>Presses a key for the next frame (down that frame, held until released).</summary>
         public static void PressKey(KeyCode key) { pressed.Add(key); held.Add(key); }
         public static void ReleaseKey(KeyCode key) { held.Remove(key); }
-        public static void PressButton(string button) { pressedButtons.Add(button); heldButtons.Add(button); }
-        public static void ReleaseButton(string button) { heldButtons.Remove(button); }
+        public static void PressButton(string button) { pressedButtons.Add(button); }
         public static void PressMouseButton(int button) { pressedMouse.Add(button); }
         public static void SetAxis(string axis, float value) { axes[axis] = value; }
 
         internal static void EndFrame() { pressed.Clear(); pressedButtons.Clear(); pressedMouse.Clear(); }
-        internal static void Reset() { EndFrame(); held.Clear(); heldButtons.Clear(); axes.Clear(); }
+        internal static void Reset() { EndFrame(); held.Clear(); axes.Clear(); }
 
         // ---- What the game reads.
         public static bool anyKeyDown { get { return pressed.Count > 0 || pressedMouse.Count > 0; } }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
-        public static bool GetButton(string button) { return heldButtons.Contains(button); }
         public static bool GetButtonDown(string button) { return pressedButtons.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return pressedMouse.Contains(button); }
         public static float GetAxis(string axis) { float v; return axes.TryGetValue(axis, out v) ? v : 0f; }

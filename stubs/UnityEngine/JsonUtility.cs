@@ -7,6 +7,5 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
     }
 }

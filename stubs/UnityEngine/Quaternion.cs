@@ -5,7 +5,7 @@ namespace UnityEngine
     [System.Serializable]
     public struct Quaternion : System.IEquatable<Quaternion>
     {
-        public const float kEpsilon = 0.000001f;
+        const float kEpsilon = 0.000001f;
         public float x;
         public float y;
         public float z;
@@ -151,16 +151,14 @@ namespace UnityEngine
         public static Quaternion Normalize(Quaternion q)
         {
             float mag = (float)System.Math.Sqrt(Dot(q, q));
-            if (mag < Mathf.Epsilon) return identity;
+            if (mag < float.Epsilon) return identity;
             return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
         }
-        public void Normalize() { this = Normalize(this); }
-        public Quaternion normalized { get { return Normalize(this); } }
 
         public static Quaternion Inverse(Quaternion q)
         {
             float n = Dot(q, q);
-            if (n < Mathf.Epsilon) return q;
+            if (n < float.Epsilon) return q;
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
@@ -171,23 +169,6 @@ namespace UnityEngine
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t,
                 a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            double cos = Dot(a, b);
-            if (cos < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); cos = -cos; }
-            if (cos > 0.9995) return LerpUnclamped(a, b, t);
-            double theta = System.Math.Acos(cos), sin = System.Math.Sin(theta);
-            float wa = (float)(System.Math.Sin((1 - t) * theta) / sin), wb = (float)(System.Math.Sin(t * theta) / sin);
-            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-        }
-
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = System.Math.Min(System.Math.Abs(Dot(a, b)), 1f);
-            return dot > 1f - kEpsilon ? 0f : (float)System.Math.Acos(dot) * 2f * Mathf.Rad2Deg;
         }
 
         public static Quaternion operator *(Quaternion l, Quaternion r)

@@ -26,7 +26,6 @@ namespace UnityEngine.Events
         /// <summary>Wires a method as the inspector does; with no argument given, the event's value is passed (dynamic).</summary>
         public void AddPersistentListener(Object target, string method) { persistent.Add(new Persistent { target = target, method = method, dynamic = true }); }
         public void AddPersistentListener(Object target, string method, object argument) { persistent.Add(new Persistent { target = target, method = method, argument = argument }); }
-        public int GetPersistentEventCount() { return persistent.Count; }
 
         protected void InvokePersistent(object value)
         {
