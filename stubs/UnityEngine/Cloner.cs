@@ -66,7 +66,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == engine;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!engineType && !Serialized(f)) continue;
+                    if (engineType ? (f.Attributes & FieldAttributes.NotSerialized) != 0 : !Serialized(f)) continue;
                     object value;
                     if (TryCopy(f.GetValue(source), f.FieldType, map, engineType, out value)) f.SetValue(target, value);
                 }

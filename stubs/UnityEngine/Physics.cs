@@ -55,12 +55,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public bool isKinematic;
-        public bool useGravity;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void AddForce(Vector3 force) { velocity += force; }
     }
 
     public struct RaycastHit
@@ -77,7 +72,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4;
         static HashSet<KeyValuePair<Collider, Collider>> contacts = new HashSet<KeyValuePair<Collider, Collider>>();
 
         internal static void Reset() { contacts.Clear(); }

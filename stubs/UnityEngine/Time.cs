@@ -7,17 +7,14 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
         internal static bool inFixedStep;
-        static float levelLoadTime;
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
             frameCount = 0; timeScale = 1f; fixedDeltaTime = 0.02f;
         }
 
@@ -30,6 +27,5 @@ namespace UnityEngine
             time += deltaTime;
         }
 
-        internal static void LevelLoaded() { levelLoadTime = time; }
     }
 }

@@ -1,16 +1,14 @@
 // Stand-in for UnityEngine.Renderer and MeshRenderer (headless engine stub: holds materials, draws nothing).
-using System.Runtime.CompilerServices;
+using System;
 
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        // Which renderer made a material instance by reading `material`. Kept outside the fields: an
-        // Instantiate'd copy shares the reference but, as in Unity, makes its own instance on first read.
-        static readonly ConditionalWeakTable<Material, Renderer> instances = new ConditionalWeakTable<Material, Renderer>();
-
         bool isEnabled = true;
         Material shared;
+        // The renderer's own instance, made on first read of `material`; an Instantiate'd copy makes its own.
+        [NonSerialized] Material instance;
 
         public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
         public Material sharedMaterial { get { return shared; } set { shared = value; } }
@@ -21,13 +19,11 @@ namespace UnityEngine
             get
             {
                 if (shared == null) return null;
-                Renderer maker;
-                if (!instances.TryGetValue(shared, out maker) || !ReferenceEquals(maker, this))
+                if (!ReferenceEquals(instance, shared))
                 {
-                    Material copy = shared.Copy();
-                    copy.name = shared.name + " (Instance)";
-                    instances.Add(copy, this);
-                    shared = copy;
+                    instance = shared.Copy();
+                    instance.name = shared.name + " (Instance)";
+                    shared = instance;
                 }
                 return shared;
             }

@@ -8,31 +8,23 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool IsValid() { return name != null; }
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        static readonly List<string> order = new List<string>();
         static Scene active;
         static readonly List<KeyValuePair<string, AsyncOperation>> pending = new List<KeyValuePair<string, AsyncOperation>>();
 
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         /// <summary>Registers the code that builds a scene's objects (the host's part of the player).</summary>
         public static void Register(string name, Action builder)
         {
-            if (!builders.ContainsKey(name)) order.Add(name);
             builders[name] = builder;
         }
 
         public static Scene GetActiveScene() { return active; }
-        public static int sceneCountInBuildSettings { get { return order.Count; } }
 
         /// <summary>Unloads the scene's objects and builds the named one now.</summary>
         public static void LoadScene(string name)
@@ -41,11 +33,9 @@ namespace UnityEngine.SceneManagement
             if (!builders.TryGetValue(name, out builder)) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
             Scene previous = active;
             Engine.UnloadScene();
-            active = new Scene { name = name, buildIndex = order.IndexOf(name) };
-            Time.LevelLoaded();
+            active = new Scene { name = name };
             Engine.Build(builder);
             if (activeSceneChanged != null) activeSceneChanged(previous, active);
-            if (sceneLoaded != null) sceneLoaded(active, LoadSceneMode.Single);
         }
 
         /// <summary>Loads over the next frames: progress stops at 0.9 until allowSceneActivation.</summary>
@@ -69,6 +59,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void Reset() { pending.Clear(); active = new Scene(); activeSceneChanged = null; sceneLoaded = null; }
+        internal static void Reset() { pending.Clear(); active = new Scene(); activeSceneChanged = null; }
     }
 }
