@@ -13,8 +13,6 @@ namespace Steamworks
         public static ulong userId = 76561198000000001UL;
         public static string personaName = "Player";
 
-        /// <summary>Raises GameOverlayActivated_t, as opening or closing the Steam overlay does.</summary>
-        public static void SetOverlayActive(bool active) { SteamAPI.Post(new GameOverlayActivated_t { m_bActive = (byte)(active ? 1 : 0) }); }
 
         /// <summary>Forgets what is held in memory: loaded stats, rich presence and callbacks not yet delivered.</summary>
         public static void Reset()

@@ -68,8 +68,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-
     public static class Physics
     {
         static HashSet<KeyValuePair<Collider, Collider>> contacts = new HashSet<KeyValuePair<Collider, Collider>>();

@@ -12,7 +12,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError { get; private set; }
         public string error { get; private set; }
         public long responseCode { get; private set; }
         bool sent, disposed;

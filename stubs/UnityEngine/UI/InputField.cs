@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public bool isFocused { get { return m_AllowInput; } }
 
         public string text
         {

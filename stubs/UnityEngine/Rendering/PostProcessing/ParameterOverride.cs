@@ -15,12 +15,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public T value;
 
-        public ParameterOverride() : this(default(T), false) { }
-        public ParameterOverride(T value) : this(value, false) { }
-        public ParameterOverride(T value, bool overrideState) { this.value = value; this.overrideState = overrideState; }
-
-        public void Override(T x) { overrideState = true; value = x; }
-
         public static implicit operator T(ParameterOverride<T> prop) { return prop.value; }
     }
 
