@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+    public enum FFTWindow { Rectangular, Hamming }
 
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
+    public enum AudioType { MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
     public sealed class AudioSource : Behaviour
     {
@@ -160,16 +160,7 @@ namespace UnityEngine
 
         static double Window(FFTWindow window, int i, int size)
         {
-            double x = 2 * Math.PI * i / (size - 1);
-            switch (window)
-            {
-                case FFTWindow.Triangle: return 1.0 - Math.Abs((i - (size - 1) / 2.0) / ((size - 1) / 2.0));
-                case FFTWindow.Hamming: return 0.54 - 0.46 * Math.Cos(x);
-                case FFTWindow.Hanning: return 0.5 - 0.5 * Math.Cos(x);
-                case FFTWindow.Blackman: return 0.42 - 0.5 * Math.Cos(x) + 0.08 * Math.Cos(2 * x);
-                case FFTWindow.BlackmanHarris: return 0.35875 - 0.48829 * Math.Cos(x) + 0.14128 * Math.Cos(2 * x) - 0.01168 * Math.Cos(3 * x);
-                default: return 1.0;
-            }
+            return window == FFTWindow.Hamming ? 0.54 - 0.46 * Math.Cos(2 * Math.PI * i / (size - 1)) : 1.0;
         }
     }
 
