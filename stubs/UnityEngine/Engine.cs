@@ -275,14 +275,12 @@ namespace UnityEngine
             return m == null ? null : Call(c, m, new object[0]);
         }
 
-        /// <summary>Calls a method by name with no argument or one, as SendMessage and Invoke do.</summary>
+        /// <summary>Calls a method by name with its value, or without one where there is no value or no such parameter.</summary>
         internal static object CallMethod(Component c, string name, object value)
         {
-            MethodInfo m = FindMethod(c.GetType(), name, 1);
-            if (m != null) return Call(c, m, new[] { value });
-            m = FindMethod(c.GetType(), name, 0);
-            if (m != null) return Call(c, m, new object[0]);
-            return null;
+            MethodInfo none = FindMethod(c.GetType(), name, 0), one = FindMethod(c.GetType(), name, 1);
+            if (one != null && (value != null || none == null)) return Call(c, one, new[] { value });
+            return none == null ? null : Call(c, none, new object[0]);
         }
 
         internal static void SendToObject(GameObject go, string name, object value)

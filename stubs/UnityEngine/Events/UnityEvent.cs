@@ -34,8 +34,6 @@ namespace UnityEngine.Events
                 if (!p.target) continue;
                 var c = p.target as Component;
                 object arg = p.dynamic ? value : p.argument;
-                // An argument-less event calls the method's overload without parameters where there is one (the inspector's choice).
-                if (c != null && p.dynamic && this is UnityEvent && Engine.FindMethod(c.GetType(), p.method, 0) != null) { Engine.Message(c, p.method); continue; }
                 if (c != null) { Engine.CallMethod(c, p.method, arg); continue; }
                 var go = p.target as GameObject;
                 if (go != null && p.method == "SetActive") go.SetActive((bool)arg);
