@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         Vector3[] points = { Vector3.zero, new Vector3(0f, 0f, 1f) };
 
-        public float widthMultiplier { get; set; } = 1f;
+        public float widthMultiplier = 1f;
 
         public int positionCount
         {
