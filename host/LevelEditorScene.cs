@@ -9,7 +9,7 @@ namespace Host
     public static class LevelEditorScene
     {
         /// <summary>Enemy letters by type number (PulseLogic): slot 0 is the empty lane.</summary>
-        const string EnemyTypes = "-abcdefghijklm";
+        const string EnemyTypes = "-abcdefghi";
         public const int CaveTypes = 2, CaveParticles = 3;
 
         public static void Build()

@@ -15,7 +15,7 @@ namespace Game.Tests
         const string LevelText =
             "Title: Night Drive\nAuthor: Ana\nSongFile: drive.wav\nSongName: Drive\nSongArtist: The Band\nDuration: 0:20\n" +
             "BeatDelay: 2\nBeatOffset: 15\nBPM: 120\nDificulty: Hard\nCaveSpeed: 35\nCaveTypes: 1\nCaveParticles: 0/2\nEnemiesSpawn:\n" +
-            "3 1a 5c\n7 9m";
+            "3 1a 5c\n7 9i";
 
         static LevelEditorManager ed;
 
@@ -319,9 +319,9 @@ namespace Game.Tests
             Assert.Equal(F<Sprite[]>("enemyTypeImages")[3], F<Image[]>("editorTickImages")[4].sprite);
             Assert.True(F<GameObject[]>("enemyTypeSelectors")[3].activeSelf && !F<GameObject[]>("enemyTypeSelectors")[1].activeSelf);
 
-            Put(13, 5);                      // another type replaces
-            Assert.Equal("a---m----", Shown(4));
-            Put(13, 5);                      // the same type removes
+            Put(9, 5);                      // another type replaces
+            Assert.Equal("a---i----", Shown(4));
+            Put(9, 5);                      // the same type removes
             Put(0, 1);                       // the empty type removes and never adds
             Put(0, 2);
             Assert.Equal("---------", Shown(4));
@@ -446,7 +446,7 @@ namespace Game.Tests
             Put(1, 1);
             Put(3, 5);
             Select(7);
-            Put(13, 9);
+            Put(9, 9);
             Details("Night Drive", "Ana", "Drive", "The Band");
             Tick(F<Toggle[]>("levelDetailCaveTypes")[0]);
             Tick(F<Toggle[]>("levelDetailCaveParticles")[1]);
