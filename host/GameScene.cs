@@ -342,24 +342,17 @@ namespace Host
         static GameObject Panel(string name, Transform parent) { return Inspector.Node(name, parent); }
         static RectTransform Rect(string name, Transform parent) { return Inspector.Node(name, parent).AddComponent<RectTransform>(); }
 
-        static Button Btn(string name, Transform parent, Component target, string method)
-        {
-            var b = Inspector.Add<Button>(name, parent);
-            b.onClick.AddPersistentListener(target, method);
-            return b;
-        }
-
         static void BuildScore(ScoreManager s, Transform ui, MetronomePro metronome, GameSceneSFX sfx, EnemiesSpawner spawner, GameManager gm,
             PauseMenuManager pause, AudioSource music, Camera camera, Camera hudCamera, Canvas hud)
         {
             GameObject victory = Panel("VictoryPanel", ui), defeat = Panel("DefeatPanel", ui), tuto = Panel("TutorialClearPanel", ui), editor = Panel("LevelEditorClearPanel", ui);
-            Btn("VictoryMenu", victory.transform, s, "MainMenuButton");
-            Btn("VictoryRetry", victory.transform, s, "RetryButton");
-            Btn("DefeatMenu", defeat.transform, s, "MainMenuButton");
-            Btn("DefeatRetry", defeat.transform, s, "RetryButton");
-            Btn("TutorialMenu", tuto.transform, s, "MainMenuButton");
-            Btn("EditorReturn", editor.transform, s, "LevelEditorButton");
-            Btn("EditorRetry", editor.transform, s, "RetryButton");
+            Inspector.Button("VictoryMenu", victory.transform, s, "MainMenuButton", null);
+            Inspector.Button("VictoryRetry", victory.transform, s, "RetryButton", null);
+            Inspector.Button("DefeatMenu", defeat.transform, s, "MainMenuButton", null);
+            Inspector.Button("DefeatRetry", defeat.transform, s, "RetryButton", null);
+            Inspector.Button("TutorialMenu", tuto.transform, s, "MainMenuButton", null);
+            Inspector.Button("EditorReturn", editor.transform, s, "LevelEditorButton", null);
+            Inspector.Button("EditorRetry", editor.transform, s, "RetryButton", null);
             var stars = new Image[3];
             for (int i = 0; i < 3; i++)
             {
@@ -430,18 +423,18 @@ namespace Host
             GameObject main = Panel("PauseMainPanel", p.transform);
             Transform m = main.transform;
             p.Set("gameManager", gm).Set("enemiesSpawner", spawner).Set("introStuff", intro).Set("metronome_Player", player).Set("captionSystem", captions)
-                .Set("metronomeProPrefabAss", music).Set("mainPanel", main).Set("resumeButton", Btn("Resume", m, p, "ButtonResume"))
-                .Set("settingsButton", Btn("Settings", m, p, "ButtonSettings")).Set("menuButton", Btn("Menu", m, p, "ButtonGoMenu"))
-                .Set("exitButton", Btn("Exit", m, p, "ButtonExitApp")).Set("restartButton", Btn("Restart", m, p, "ButtonRestartLevel"));
+                .Set("metronomeProPrefabAss", music).Set("mainPanel", main).Set("resumeButton", Inspector.Button("Resume", m, p, "ButtonResume", null))
+                .Set("settingsButton", Inspector.Button("Settings", m, p, "ButtonSettings", null)).Set("menuButton", Inspector.Button("Menu", m, p, "ButtonGoMenu", null))
+                .Set("exitButton", Inspector.Button("Exit", m, p, "ButtonExitApp", null)).Set("restartButton", Inspector.Button("Restart", m, p, "ButtonRestartLevel", null));
             GameObject spacer = Panel("ReturnToLevelEditorSpacer", m), editor = Panel("ReturnToLevelEditorPanel", m);
-            Btn("ReturnToLevelEditor", editor.transform, p, "ButtonReturnToLevelEditor");
+            Inspector.Button("ReturnToLevelEditor", editor.transform, p, "ButtonReturnToLevelEditor", null);
             p.Set("returnToLevelEditorSpacer", spacer).Set("returnToLevelEditorPanel", editor);
             foreach (string n in new[] { "menu", "exit", "restart" })
             {
                 string name = Upper(n);
                 GameObject panel = Panel(name + "Panel", m);
-                Btn(name + "Confirm", panel.transform, p, "ButtonConfirm" + name);
-                p.Set(n + "Select", Panel(name + "Select", m)).Set(n + "Panel", panel).Set(n + "CancelButton", Btn(name + "Cancel", panel.transform, p, "ButtonCancel" + name));
+                Inspector.Button(name + "Confirm", panel.transform, p, "ButtonConfirm" + name, null);
+                p.Set(n + "Select", Panel(name + "Select", m)).Set(n + "Panel", panel).Set(n + "CancelButton", Inspector.Button(name + "Cancel", panel.transform, p, "ButtonCancel" + name, null));
             }
             GameObject settings = Panel("SettingsPanel", m);
             settings.AddComponent<Animator>();

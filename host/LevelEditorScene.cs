@@ -23,10 +23,8 @@ namespace Host
             System.Func<string, Transform, Text> text = (name, parent) => Inspector.Add<Text>(name, parent);
             System.Func<string, Transform, string, object, Button> button = (name, parent, method, arg) =>
             {
-                var b = Inspector.Add<Button>(name, parent);
+                var b = Inspector.Button(name, parent, editor, method, arg);
                 b.gameObject.AddComponent<Image>();
-                if (arg == null) b.onClick.AddPersistentListener(editor, method);
-                else b.onClick.AddPersistentListener(editor, method, arg);
                 return b;
             };
             System.Func<string, Transform, string, InputField> input = (name, parent, method) =>

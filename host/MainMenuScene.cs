@@ -71,7 +71,7 @@ namespace Host
             {
                 var t = Inspector.Add<Toggle>(name, Inspector.Node(name + "Holder", side).transform);
                 entry.Add(t.gameObject.AddComponent<Animator>());
-                Wire(t.onValueChanged, menu, handler, arg);
+                Inspector.Wire(t.onValueChanged, menu, handler, arg);
                 return t;
             }
             Toggle coLevels = SideToggle("ButtonCoLevels", "ButtonLevels", false);
@@ -110,12 +110,12 @@ namespace Host
                 .Set("waveXPosDecay", 5f).Set("waveXLimit", 5f).Set("verticalBarras", bars);
             foreach (string clip in new[] { "Enter", "ChangeInfo" }) details.GetComponent<Animator>().AddClipEvent(clip, 0.1f, "WaveStarter");
             Transform unlocked = Inspector.Node("Unlocked", details.transform).transform, locked = Inspector.Node("Locked", details.transform).transform;
-            Button("ButtonPlay", unlocked, menu, "ButtonPlayLevel", null);
+            Inspector.Button("ButtonPlay", unlocked, menu, "ButtonPlayLevel", null);
             menu.Set("panelLevels", panelLevels).Set("panelLevelsCom", Inspector.Node("PanelLevelsCom", panelLevels.transform))
                 .Set("communityButtonsPanel", community).Set("ofiEasyButtonsPanel", official[0]).Set("ofiMediumButtonsPanel", official[1]).Set("ofiHardButtonsPanel", official[2])
-                .Set("easyTab", Button("EasyTab", panelLevels.transform, menu, "EasySongsButton", null))
-                .Set("mediumTab", Button("MediumTab", panelLevels.transform, menu, "MediumSongsButton", null))
-                .Set("hardTab", Button("HardTab", panelLevels.transform, menu, "HardSongsButton", null))
+                .Set("easyTab", Inspector.Button("EasyTab", panelLevels.transform, menu, "EasySongsButton", null))
+                .Set("mediumTab", Inspector.Button("MediumTab", panelLevels.transform, menu, "MediumSongsButton", null))
+                .Set("hardTab", Inspector.Button("HardTab", panelLevels.transform, menu, "HardSongsButton", null))
                 .Set("tabTitle", Inspector.Add<Text>("TabTitle", panelLevels.transform)).Set("scrollers", scrollers.ToArray())
                 .Set("easySelect", Inspector.Node("EasySelect", panelLevels.transform)).Set("mediumSelect", Inspector.Node("MediumSelect", panelLevels.transform))
                 .Set("hardSelect", Inspector.Node("HardSelect", panelLevels.transform))
@@ -132,26 +132,26 @@ namespace Host
             Slider Slide(string name, string handler)
             {
                 var s = Inspector.Add<Slider>(name, settings);
-                Wire(s.onValueChanged, menu, handler, null);
+                Inspector.Wire(s.onValueChanged, menu, handler, null);
                 return s;
             }
             Toggle Check(string name, string handler)
             {
                 var t = Inspector.Add<Toggle>(name, settings);
                 t.isOn = true;
-                Wire(t.onValueChanged, menu, handler, null);
+                Inspector.Wire(t.onValueChanged, menu, handler, null);
                 return t;
             }
             var resolution = Inspector.Add<Dropdown>("Resolution", settings);
             resolution.captionText = Inspector.Add<Text>("Caption", resolution.transform);
-            Wire(resolution.onValueChanged, menu, "ResolutionDropdownOnValueChange", null);
+            Inspector.Wire(resolution.onValueChanged, menu, "ResolutionDropdownOnValueChange", null);
             var language = Inspector.Add<Dropdown>("Language", settings);
             language.captionText = Inspector.Add<Text>("Caption", language.transform);
             language.AddOptions(new List<string> { "English", "Español" });
-            Wire(language.onValueChanged, menu, "LanguageDropdownOnValueChange", language);
-            Button("FrameRateApply", settings, menu, "FixFrameRateApplyButton", null);
-            Button("FrameRateUnlock", settings, menu, "FixFrameRateUnlockButton", null);
-            Button("ResetSaveFiles", settings, menu, "ResetSaveFilesButton", null);
+            Inspector.Wire(language.onValueChanged, menu, "LanguageDropdownOnValueChange", language);
+            Inspector.Button("FrameRateApply", settings, menu, "FixFrameRateApplyButton", null);
+            Inspector.Button("FrameRateUnlock", settings, menu, "FixFrameRateUnlockButton", null);
+            Inspector.Button("ResetSaveFiles", settings, menu, "ResetSaveFilesButton", null);
             menu.Set("panelSettings", settings.gameObject).Set("masterVolumeSlider", Slide("MasterVolume", "MasterVolumeSlider"))
                 .Set("musicVolumeSlider", Slide("MusicVolume", "MusicVolumeSlider")).Set("effectsVolumeSlider", Slide("EffectsVolume", "EffectsVolumeSlider"))
                 .Set("shipFireSound", Check("ShipFireSound", "ShipFireSoundOnValueChanged")).Set("fullscreenToggle", Check("Fullscreen", "FullscreenOnValueChanged"))
@@ -163,12 +163,12 @@ namespace Host
             aircraftSelect.SetActive(false);
             GameObject aircrafts = Panel("Aircrafts", aircraftSelect.transform), skinsPanel = Panel("Skins", aircraftSelect.transform);
             for (int i = 0; i < 3; i++)
-                menu.Set("aircraftButton_" + Aircraft[i], Button(Aircraft[i], aircrafts.transform, menu, "AircraftSelectionChange", i))
+                menu.Set("aircraftButton_" + Aircraft[i], Inspector.Button(Aircraft[i], aircrafts.transform, menu, "AircraftSelectionChange", i))
                     .Set("aircraftButton_" + (i == 0 ? "Ship" : i == 1 ? "Ufo" : "Rocket") + "_Select", Inspector.Node(Aircraft[i] + "Select", aircrafts.transform));
             var content = Inspector.Node("Content", skinsPanel.transform).AddComponent<RectTransform>();
             var scroller = skinsPanel.AddComponent<UIScroller>().Set("contentPanel", content)
                 .Set("centerSnapper", Inspector.Node("Center", skinsPanel.transform).AddComponent<RectTransform>()).Set("snapSpeed", 10f);
-            Button apply = Button("ButtonApply", aircraftSelect.transform, menu, "ShipSelectorApply", null);
+            Button apply = Inspector.Button("ButtonApply", aircraftSelect.transform, menu, "ShipSelectorApply", null);
             Inspector.Add<Text>("Text", apply.transform).color = Color.white;
             GameObject lockedPopup = Inspector.Node("LockedPopup", aircraftSelect.transform);
             lockedPopup.AddComponent<Image>();
@@ -187,12 +187,12 @@ namespace Host
 
             // The other panels, corner buttons and the editor's locked panel.
             GameObject editor = Panel("PanelEditor", canvas), exit = Panel("PanelExitConfirm", canvas), discord = Inspector.Node("PanelDiscord", canvas);
-            Button("Back", editor.transform, menu, "EditorClose", null);
-            Button("Confirm", exit.transform, menu, "ButtonExit_Confirm", null);
+            Inspector.Button("Back", editor.transform, menu, "EditorClose", null);
+            Inspector.Button("Confirm", exit.transform, menu, "ButtonExit_Confirm", null);
             menu.Set("panelEditor", editor).Set("panelExitConfirm", exit).Set("panelDiscord", discord)
-                .Set("buttonExit_Cancel", Button("Cancel", exit.transform, menu, "ButtonExit_Cancel", null))
+                .Set("buttonExit_Cancel", Inspector.Button("Cancel", exit.transform, menu, "ButtonExit_Cancel", null))
                 .Set("panelHowTo", Panel("PanelHowTo", canvas)).Set("panelCredits", Panel("PanelCredits", canvas)).Set("panelFakeExit", Panel("PanelFakeExit", canvas))
-                .Set("buttonDiscord", Button("ButtonDiscord", canvas, menu, "DiscordButton", null).gameObject)
+                .Set("buttonDiscord", Inspector.Button("ButtonDiscord", canvas, menu, "DiscordButton", null).gameObject)
                 .Set("controllerHuds", new[] { Inspector.Node("ControllerHud", canvas) })
                 .Set("songsArray", songs).Set("skinScript", skins).Set("nowPlaying", nowPlaying)
                 .Set("transitionCanvas", TransitionManager.Instance.transform.parent.gameObject);
@@ -203,9 +203,9 @@ namespace Host
             feedback.Set("trelloSend", feedback.gameObject.AddComponent<Trello.TrelloSend>()).Set("feedbackPanel", form.gameObject)
                 .Set("feedbackSuggestionToggle", FeedbackToggle(form, feedback, "Suggestion")).Set("feedbackBugToggle", FeedbackToggle(form, feedback, "Bug"))
                 .Set("feedbackSubject", Inspector.Add<InputField>("Subject", form)).Set("feedbackText", Inspector.Add<InputField>("Text", form));
-            Button("Send", form, feedback, "FeedbackButtonSendFeedback", null);
-            Button("Back", form, feedback, "FeedbackButtonBack", null);
-            menu.Set("buttonFeedback", Button("ButtonFeedback", canvas, feedback, "FeedbackButtonOpenPanel", null).gameObject);
+            Inspector.Button("Send", form, feedback, "FeedbackButtonSendFeedback", null);
+            Inspector.Button("Back", form, feedback, "FeedbackButtonBack", null);
+            menu.Set("buttonFeedback", Inspector.Button("ButtonFeedback", canvas, feedback, "FeedbackButtonOpenPanel", null).gameObject);
 
             // Profile card and the loading screen (shown at the game's first start only).
             var profile = Inspector.Add<SteamProfile>("Profile", canvas);
@@ -222,19 +222,6 @@ namespace Host
                 .Set("easyLvlCount", Inspector.Add<Text>("EasyCount", panelLevels.transform))
                 .Set("mediumLvlCount", Inspector.Add<Text>("MediumCount", panelLevels.transform))
                 .Set("hardLvlCount", Inspector.Add<Text>("HardCount", panelLevels.transform));
-        }
-
-        static void Wire(UnityEventBase e, Object target, string method, object argument)
-        {
-            if (argument == null) e.AddPersistentListener(target, method);
-            else e.AddPersistentListener(target, method, argument);
-        }
-
-        static Button Button(string name, Transform parent, Object target, string method, object argument)
-        {
-            var b = Inspector.Add<Button>(name, parent);
-            Wire(b.onClick, target, method, argument);
-            return b;
         }
 
         static GameObject Panel(string name, Transform parent)
@@ -261,7 +248,7 @@ namespace Host
         static Toggle FeedbackToggle(Transform form, FeedbackManager feedback, string type)
         {
             var t = Inspector.Add<Toggle>(type, form);
-            Wire(t.onValueChanged, feedback, "FeedbackTogglesOnValueChanged", type);
+            Inspector.Wire(t.onValueChanged, feedback, "FeedbackTogglesOnValueChanged", type);
             return t;
         }
 
@@ -269,7 +256,7 @@ namespace Host
         static void OfficialButton(Transform parent, MainMenuScript menu, string level, int starsToUnlock)
         {
             var sbo = Inspector.Add<SongButtonOfficial>(level, parent);
-            Wire(sbo.gameObject.AddComponent<Button>().onClick, menu, "ButtonOfficial", sbo);
+            Inspector.Wire(sbo.gameObject.AddComponent<Button>().onClick, menu, "ButtonOfficial", sbo);
             sbo.gameObject.AddComponent<CanvasGroup>();
             sbo.gameObject.AddComponent<Animator>();
             sbo.lockedPanel = Inspector.Node("Locked", sbo.transform);
