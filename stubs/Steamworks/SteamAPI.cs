@@ -29,7 +29,7 @@ namespace Steamworks
 
         public static bool Init() { return SteamClientSettings.running; }
 
-        /// <summary>Delivers the queued callbacks to their handlers (SteamManager.Update and the end of each frame call it).</summary>
+        /// <summary>Delivers the queued callbacks to their handlers (SteamManager.Update calls it every frame).</summary>
         public static void RunCallbacks()
         {
             Action[] batch = pending.ToArray();
@@ -40,7 +40,6 @@ namespace Steamworks
         internal static void Post<T>(T data) where T : struct
         {
             pending.Add(() => Callback<T>.Dispatch(data));
-            Engine.AtEndOfFrame(RunCallbacks);
         }
     }
 
@@ -63,9 +62,7 @@ namespace Steamworks
         static bool Dead(Callback<T> cb)
         {
             var o = cb.handler.Target as UnityEngine.Object;
-            if (ReferenceEquals(o, null)) return false;
-            var c = o as Component;
-            return o == null || (c != null && c.gameObject == null);
+            return !ReferenceEquals(o, null) && o == null;
         }
 
         internal static void Dispatch(T data)

@@ -27,7 +27,11 @@ namespace UnityEngine
         /// <summary>Forgets every object, routine and pending call, and resets time (for a fresh start).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray()) go.destroyed = true;
+            foreach (GameObject go in objects.ToArray())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear(); routines.Clear(); invocations.Clear(); destroyQueue.Clear(); endOfFrame.Clear();
             quitRequested = false; buildingAssets = false; loading = false; fixedAccumulator = 0f;
             Time.Reset();
