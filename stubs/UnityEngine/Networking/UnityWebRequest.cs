@@ -2,7 +2,6 @@
 // only file:// URLs (and plain paths) are served, by reading the file; nothing goes over a network.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine.Networking
 {
@@ -13,7 +12,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         bool sent, disposed;
 
         public UnityWebRequest(string url) { this.url = url; }
@@ -49,7 +47,6 @@ namespace UnityEngine.Networking
                 error = "Cannot connect to destination host";
                 return;
             }
-            responseCode = 200;
             if (downloadHandler != null)
             {
                 string problem = downloadHandler.Receive(bytes);
@@ -96,7 +93,6 @@ namespace UnityEngine.Networking
     {
         byte[] received;
         public byte[] data { get { return received; } }
-        public string text { get { return received == null ? null : Encoding.UTF8.GetString(received); } }
         public string error { get; protected set; }
 
         /// <summary>Takes the downloaded bytes; returns an error message when they can't be used.</summary>
