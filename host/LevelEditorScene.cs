@@ -124,6 +124,10 @@ namespace Host
             var scroll = Inspector.Add<ScrollRect>("TickScroll", timeline);
             scroll.onValueChanged.AddPersistentListener(editor, "OnScrollRectValueChange");
             Transform tickRow = scroll.content = Inspector.Add<RectTransform>("TickContainer", scroll.transform);
+            // The timeline's event triggers: any manual scrub pauses playback.
+            Inspector.Trigger(time.gameObject, EventTriggerType.PointerDown, editor, "SliderPointerDown");
+            Inspector.Trigger(scroll.gameObject, EventTriggerType.BeginDrag, editor, "BeginDrag");
+            Inspector.Trigger(scroll.gameObject, EventTriggerType.Scroll, editor, "Scroll");
             tickRow.gameObject.AddComponent<HorizontalLayoutGroup>();
             Text songTime = text("SongTime", timeline);
             songTime.transform.position = new Vector3(900f, 0f, 0f);

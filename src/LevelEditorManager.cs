@@ -221,7 +221,7 @@ public class LevelEditorManager : MonoBehaviour
     /// Clipboard for Ctrl+C and Ctrl+V. It starts as an empty pulse, so pasting before any copy
     /// writes a pulse with no enemies.
     /// </summary>
-    private Pulse copyPastePulse = new Pulse(0, null);
+    private Pulse copyPastePulse = new Pulse(0, new List<Vector2>());
 
 
 
@@ -1561,9 +1561,8 @@ public class LevelEditorManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes over a level file whose name contains level.fileName. If several match, the last one
-    /// in the listing wins. With no match, it saves to &lt;cleaned title&gt;_Quicksave.txt in the
-    /// levels folder. No overwrite prompt is shown.
+    /// Writes over the level file whose name is level.fileName. With no match, it saves to
+    /// &lt;cleaned title&gt;_Quicksave.txt in the levels folder. No overwrite prompt is shown.
     /// </summary>
     public void ButtonQuickSave(bool fillLevelDetails)
     {
@@ -1603,7 +1602,7 @@ public class LevelEditorManager : MonoBehaviour
 
             foreach (FileInfo fi in fileInfoList)
             {
-                if (fi.Name.Contains(level.fileName))
+                if (fi.Name == level.fileName)
                 {
                     fileToSave = fi;
                 }

@@ -255,8 +255,7 @@ namespace Game.Tests
             Assert.Equal("12", F<Text>("editorTickNumberText").text);
 
             // Dragging the slider to the middle moves the tracker there: the ticks at 10 s show, with the time.
-            ed.SliderPointerDown();
-            F<Slider>("slider").value = 0.5f;
+            F<Slider>("slider").Press(0.5f);
             Engine.RunSeconds(1f);
             Assert.Equal("0:10", F<Text>("songTimeText").text);
             Assert.Equal(new[] { 11, 12, 13, 14, 15 }, ActiveTicks());
@@ -264,7 +263,6 @@ namespace Game.Tests
             Assert.False(LevelEditorManager.tickPhysicPrefabDic[3].GetComponent<TickPhysicPrefab>().visual.gameObject.activeSelf);
 
             // Dragging the row moves the slider with it (the row spans 2430 px from its start to tick 28).
-            ed.BeginDrag();
             var row = F<Transform>("tickContainer").GetComponentInParent<ScrollRect>();
             row.Drag(new Vector2(-600f, 0f));
             Assert.Equal(0.5f + 600f / 2430f, F<Slider>("slider").value, 3);
@@ -280,6 +278,21 @@ namespace Game.Tests
             Engine.RunSeconds(1f);
             Assert.Equal(0.6f, F<Slider>("slider").value, 2);
             Assert.Equal("0:12", F<Text>("songTimeText").text);
+
+            // A scrub while the song plays pauses it, and the position stays: the slider, then the row's wheel.
+            Input.PressKey(KeyCode.Space);
+            Engine.RunSeconds(0.5f);
+            F<Slider>("slider").Press(0.2f);
+            Engine.RunSeconds(1f);
+            Assert.True(F<GameObject>("playButton").activeSelf);
+            Assert.Equal(0.2f, F<Slider>("slider").value, 3);
+            Input.PressKey(KeyCode.Space);
+            Engine.RunSeconds(0.5f);
+            row.Scroll(new Vector2(-600f, 0f));
+            float scrolled = F<Slider>("slider").value;
+            Engine.RunSeconds(1f);
+            Assert.True(F<GameObject>("playButton").activeSelf);
+            Assert.Equal(scrolled, F<Slider>("slider").value, 3);
             World.NoErrors();
         }
 
@@ -326,6 +339,8 @@ namespace Game.Tests
             Put(0, 2);
             Assert.Equal("---------", Shown(4));
 
+            Keys(KeyCode.LeftControl, KeyCode.V);   // a paste before any copy writes an empty pulse
+            Assert.Equal("---------", Shown(4));
             Put(2, 9);
             Put(4, 7);
             Keys(KeyCode.LeftControl, KeyCode.C);
@@ -472,7 +487,8 @@ namespace Game.Tests
             Answer("Overwrite it?", true);
             Assert.Equal("Level overwritten", Outcome());
 
-            // Back in the editor, quick save writes over the same file without asking.
+            // Back in the editor, quick save writes over the same file without asking, and no other whose name holds it.
+            File.WriteAllText(Global.levelsPath + "old_drive.txt", "mine");
             Click(F<GameObject>("saveFilePanel").transform.Find("Back").GetComponent<Button>());
             Click("levelDetailBack");
             Select(9);
@@ -481,6 +497,7 @@ namespace Game.Tests
             Engine.Step();
             Assert.False(F<GameObject>("checkStuffPanel").activeSelf);
             Assert.Equal(1, Notified("<color=#33ff33ff>Level was saved successfully!\nName: </color>drive.txt"));
+            Assert.Equal("mine", File.ReadAllText(Global.levelsPath + "old_drive.txt"));
 
             // The file imports back to the same level.
             Level again = LevelLogic.ImportLevel("drive.txt", File.ReadAllText(path));

@@ -20,6 +20,19 @@ namespace UnityEngine.UI
         /// <summary>Device helper: the user drags the content by delta pixels (the event's value holds only the vertical position).</summary>
         public void Drag(Vector2 delta)
         {
+            EventSystem.Execute<IBeginDragHandler>(gameObject, h => h.OnBeginDrag(new PointerEventData(EventSystem.current)));
+            Move(delta);
+        }
+
+        /// <summary>Device helper: the user scrolls the wheel over it, which moves the content by delta pixels.</summary>
+        public void Scroll(Vector2 delta)
+        {
+            EventSystem.Execute<IScrollHandler>(gameObject, h => h.OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = delta }));
+            Move(delta);
+        }
+
+        void Move(Vector2 delta)
+        {
             content.position += new Vector3(delta.x, delta.y, 0f);
             m_OnValueChanged.Invoke(new Vector2(0f, m_VerticalNormalizedPosition));
         }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.UI.Slider (headless engine stub): a clamped value with onValueChanged raised only on a change.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
@@ -19,6 +20,13 @@ namespace UnityEngine.UI
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
         public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
         public float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
+
+        /// <summary>Device helper: the user presses on the slider (pointer-down handlers on its object hear it) and drags it to a value.</summary>
+        public void Press(float to)
+        {
+            EventSystem.Execute<IPointerDownHandler>(gameObject, h => h.OnPointerDown(new PointerEventData(EventSystem.current)));
+            value = to;
+        }
 
         void Set(float input, bool sendCallback)
         {
