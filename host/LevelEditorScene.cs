@@ -113,7 +113,7 @@ namespace Host
             editor.Set("songDetailsMenu", sync.gameObject).Set("BPMInput", bpm).Set("beatDelayInput", delay).Set("beatOffsetInput", offset)
                 .Set("SongDetailsContinue", Locked(button("Continue", sync, "ButtonSongDetailsContinue", null)))
                 .Set("metronomeImg", metronomeImg)
-                .Set("tapButtonText", text("Text", button("Tap", sync, "ButtonTapMeter", null).transform))
+                .Set("tapButtonText", Localized(text("Text", button("Tap", sync, "ButtonTapMeter", null).transform), "editor_tap"))
                 .Set("skipDelayToggle", Inspector.Add<Toggle>("SkipDelay", sync));
 
             // The editor: the timeline (slider, play/pause, time, the tick row) and the tick editor (lanes, enemy types).
@@ -195,6 +195,8 @@ namespace Host
             Transform typesMenu = panel("CaveTypesMenu", details), particlesMenu = panel("CaveParticlesMenu", details);
             var difficulty = Inspector.Add<Dropdown>("Difficulty", details);
             difficulty.AddOptions(new List<string> { "Easy", "Medium", "Hard" });
+            difficulty.captionText = text("Caption", difficulty.transform);
+            difficulty.gameObject.AddComponent<LocalizedDropdown>().keys = new[] { "difficulty_easy", "difficulty_medium", "difficulty_hard" };
             difficulty.onValueChanged.AddPersistentListener(editor, "LevelDetailsInputOnValueChanged");
             Slider caveSpeed = slider("CaveSpeed", details, 25f, 50f, 30f);
             caveSpeed.wholeNumbers = true;
@@ -258,6 +260,13 @@ namespace Host
         {
             b.interactable = false;
             return b;
+        }
+
+        /// <summary>A fixed label whose words follow the language.</summary>
+        static Text Localized(Text label, string key)
+        {
+            label.gameObject.AddComponent<LocalizedText>().key = key;
+            return label;
         }
     }
 }

@@ -74,12 +74,12 @@ namespace Host
                 Inspector.Wire(t.onValueChanged, menu, handler, arg);
                 return t;
             }
-            Toggle coLevels = SideToggle("ButtonCoLevels", "ButtonLevels", false);
+            Toggle coLevels = SideToggle("ButtonCoLevels", "ButtonLevels", false), howTo = SideToggle("ButtonHowTo", "ButtonHowTo", null);
             coLevels.transform.parent.gameObject.SetActive(false);
             menu.Set("panelSide", side.gameObject).Set("buttonLevels", SideToggle("ButtonLevels", "ButtonLevels", true)).Set("buttonCoLevels", coLevels)
                 .Set("buttonAircraftSelect", SideToggle("ButtonAircraftSelect", "ButtonAircraftSelect", null))
                 .Set("buttonEditor", SideToggle("ButtonEditor", "ButtonEditor", null)).Set("buttonSettings", SideToggle("ButtonSettings", "ButtonSettings", null))
-                .Set("buttonHowTo", SideToggle("ButtonHowTo", "ButtonHowTo", null)).Set("buttonCredits", SideToggle("ButtonCredits", "ButtonCredits", null))
+                .Set("buttonHowTo", howTo).Set("buttonCredits", SideToggle("ButtonCredits", "ButtonCredits", null))
                 .Set("buttonExit", SideToggle("ButtonExit", "ButtonExit", null));
 
             // Levels: community and official lists, tabs, level details.
@@ -96,9 +96,9 @@ namespace Host
             for (int d = 0; d < 3; d++)
             {
                 official[d] = List("Official_" + Tiers[d]);
-                for (int i = 0; i < 3; i++) OfficialButton(official[d].transform, menu, Tiers[d] + "_" + (i + 1), 3 * (3 * d + i));
+                for (int i = 0; i < 3; i++) OfficialButton(official[d].transform, menu, Tiers[d] + "_" + (i + 1), 3 * (3 * d + i), LevelType._official);
             }
-            GameObject details = Panel("LevelDetails", panelLevels.transform);
+            GameObject details = Panel("LevelDetails", canvas);
             var bars = new List<RectTransform>();
             for (int i = 0; i < 5; i++)
             {
@@ -111,6 +111,7 @@ namespace Host
             foreach (string clip in new[] { "Enter", "ChangeInfo" }) details.GetComponent<Animator>().AddClipEvent(clip, 0.1f, "WaveStarter");
             Transform unlocked = Inspector.Node("Unlocked", details.transform).transform, locked = Inspector.Node("Locked", details.transform).transform;
             Inspector.Button("ButtonPlay", unlocked, menu, "ButtonPlayLevel", null);
+            Inspector.Add<Text>("DifficultyCaption", unlocked).gameObject.AddComponent<LocalizedText>().key = "difficulty";
             menu.Set("panelLevels", panelLevels).Set("panelLevelsCom", Inspector.Node("PanelLevelsCom", panelLevels.transform))
                 .Set("communityButtonsPanel", community).Set("ofiEasyButtonsPanel", official[0]).Set("ofiMediumButtonsPanel", official[1]).Set("ofiHardButtonsPanel", official[2])
                 .Set("easyTab", Inspector.Button("EasyTab", panelLevels.transform, menu, "EasySongsButton", null))
@@ -186,12 +187,16 @@ namespace Host
                 .Set("SkinShipList", Skins()).Set("SkinUfoList", Skins()).Set("SkinRocketList", Skins());
 
             // The other panels, corner buttons and the editor's locked panel.
+            // How-to: the two tutorials, open from the start; opening the panel checks them, as a level tab does its levels.
+            GameObject panelHowTo = Panel("PanelHowTo", canvas);
+            foreach (LevelType tutorial in new[] { LevelType._tutorial_control, LevelType._tutorial_enemies })
+                Inspector.Wire(howTo.onValueChanged, OfficialButton(panelHowTo.transform, menu, tutorial.ToString().Substring(1), 0, tutorial), "DependencyCheck", null);
             GameObject editor = Panel("PanelEditor", canvas), exit = Panel("PanelExitConfirm", canvas), discord = Inspector.Node("PanelDiscord", canvas);
             Inspector.Button("Back", editor.transform, menu, "EditorClose", null);
             Inspector.Button("Confirm", exit.transform, menu, "ButtonExit_Confirm", null);
             menu.Set("panelEditor", editor).Set("panelExitConfirm", exit).Set("panelDiscord", discord)
                 .Set("buttonExit_Cancel", Inspector.Button("Cancel", exit.transform, menu, "ButtonExit_Cancel", null))
-                .Set("panelHowTo", Panel("PanelHowTo", canvas)).Set("panelCredits", Panel("PanelCredits", canvas)).Set("panelFakeExit", Panel("PanelFakeExit", canvas))
+                .Set("panelHowTo", panelHowTo).Set("panelCredits", Panel("PanelCredits", canvas)).Set("panelFakeExit", Panel("PanelFakeExit", canvas))
                 .Set("buttonDiscord", Inspector.Button("ButtonDiscord", canvas, menu, "DiscordButton", null).gameObject)
                 .Set("controllerHuds", new[] { Inspector.Node("ControllerHud", canvas) })
                 .Set("songsArray", songs).Set("skinScript", skins).Set("nowPlaying", nowPlaying)
@@ -252,8 +257,8 @@ namespace Host
             return t;
         }
 
-        /// <summary>An official level's button: its level text from src/Levels, its song as a silent clip.</summary>
-        static void OfficialButton(Transform parent, MainMenuScript menu, string level, int starsToUnlock)
+        /// <summary>An official level's or a tutorial's button: its level text from src/Levels, its song as a silent clip.</summary>
+        static SongButtonOfficial OfficialButton(Transform parent, MainMenuScript menu, string level, int starsToUnlock, LevelType type)
         {
             var sbo = Inspector.Add<SongButtonOfficial>(level, parent);
             Inspector.Wire(sbo.gameObject.AddComponent<Button>().onClick, menu, "ButtonOfficial", sbo);
@@ -264,10 +269,11 @@ namespace Host
             sbo.stars = Stars(sbo.unlockedPanel.transform);
             sbo.starLit = Lit;
             sbo.starUnlit = Unlit;
-            sbo.type = LevelType._official;
+            sbo.type = type;
             sbo.levelTxt = Boot.Text("Levels/" + level + ".txt");
             sbo.song = Boot.Clip(level, 45f);
             sbo.starsToUnlock = starsToUnlock;
+            return sbo;
         }
 
         /// <summary>The community level button prefab; its first child is the tinted frame.</summary>

@@ -52,13 +52,14 @@ namespace Game.Tests
             return F<GameObject>(menu, "communityButtonsPanel").GetComponentsInChildren<SongButtonCommunity>(true);
         }
 
-        /// <summary>The community list with Night Drive (its song in Music/, 800,000 points saved), then its details.</summary>
-        static MainMenuScript OpenNightDrive()
+        /// <summary>The community list with Night Drive (its song in Music/: a WAV tone, or the MP3 test tone; 800,000 points saved), then its details.</summary>
+        static MainMenuScript OpenNightDrive(string song = "drive.wav")
         {
             MainMenuScript menu = Menu(folder =>
             {
-                Wav(Path.Combine(folder, "Music", "drive.wav"), 6f);
-                File.WriteAllText(Path.Combine(folder, "Levels", "drive.txt"), LevelText("Night Drive", "drive.wav", "Easy", "8 1a 5c\n12 9m"));
+                if (song.EndsWith(".mp3")) File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "tone.mp3"), Path.Combine(folder, "Music", song));
+                else Wav(Path.Combine(folder, "Music", song), 6f);
+                File.WriteAllText(Path.Combine(folder, "Levels", "drive.txt"), LevelText("Night Drive", song, "Easy", "8 1a 5c\n12 9m"));
                 Global.currentSaveData.comHashTable[DriveHash] = 800000;
                 Global.currentSaveData.clearedTotal = 5;
             });
@@ -181,6 +182,60 @@ namespace Game.Tests
             Assert.InRange(ticks, 2, 4);
             // The tone raises the sound-wave cube of its band.
             Assert.Contains(F<List<Transform>>(Object.FindObjectOfType<MainMenuSoundWaves>(), "cubes"), c => c.localScale.y > 0.01f);
+            World.NoErrors();
+        }
+
+        [Fact]
+        public void AnMp3LevelsPreviewPlaysItsSongWithTheMetronomeAtItsBpm()
+        {
+            OpenNightDrive("drive.mp3");
+            var metronome = Object.FindObjectOfType<MetronomePro>();
+            AudioSource source = metronome.songAudioSource;
+            World.RunUntil(() => source.isPlaying && source.clip.name == "drive", 2f);
+            Assert.Equal(16000, source.clip.frequency);
+            Assert.Same(source.clip, SongsArray.currentLevel.song);
+            Assert.Equal(120.0, metronome.Bpm);
+            World.NoErrors();
+        }
+
+        [Fact]
+        public void HowToOpensTheTutorialsThatPlayWithTheirCaptions()
+        {
+            MainMenuScript menu = Menu(null);
+            F<Toggle>(menu, "buttonHowTo").isOn = true;
+            SongButtonOfficial tutorial = F<GameObject>(menu, "panelHowTo").GetComponentsInChildren<SongButtonOfficial>().Single(b => b.type == LevelType._tutorial_enemies);
+            Assert.True(tutorial.unlocked);
+            tutorial.GetComponent<Button>().onClick.Invoke();
+            Engine.Step();
+            var play = Child<Button>(menu, "levelDetailsUnlockedPanel", "ButtonPlay");
+            Assert.True(play.isActiveAndEnabled);
+            play.onClick.Invoke();
+            World.RunUntil(() => SceneManager.GetActiveScene().name == "GameScene", 3f);
+            Assert.Equal(LevelType._tutorial_enemies, SongsArray.currentLevel.type);
+            var captions = Object.FindObjectOfType<CaptionSystem>();
+            World.RunUntil(() => captions.active, 10f);
+            Assert.Equal("Enemies", F<Text>(captions, "captionTitle").text);
+            World.NoErrors();
+        }
+
+        [Fact]
+        public void ChoosingALanguageChangesTheFixedLabelsAtOnceAndTheEditorOpensInIt()
+        {
+            MainMenuScript menu = OpenNightDrive();
+            var caption = Child<Text>(menu, "levelDetailsUnlockedPanel", "DifficultyCaption");
+            Assert.Equal("Difficulty", caption.text);
+            F<Toggle>(menu, "buttonSettings").isOn = true;
+            F<Dropdown>(menu, "languagesDropdown").value = 1;
+            Assert.Equal("Dificultad", caption.text);
+
+            TransitionManager.Instance.Transition("LevelEditor");
+            World.RunUntil(() => SceneManager.GetActiveScene().name == "LevelEditor", 3f);
+            Engine.Step();
+            var editor = Object.FindObjectOfType<LevelEditorManager>();
+            Assert.Equal("Pulsa", F<Text>(editor, "tapButtonText").text);
+            Dropdown difficulty = F<Dropdown>(editor, "levelDetailDifficultyInput");
+            Assert.Equal(new[] { "Fácil", "Media", "Difícil" }, difficulty.options.Select(o => o.text));
+            Assert.Equal("Fácil", difficulty.captionText.text);
             World.NoErrors();
         }
 

@@ -1,5 +1,5 @@
-// Part of the UnityEngine.Networking stand-in: turns downloaded WAV and OGG Vorbis bytes into AudioClips
-// (WAV: PCM 8/16/24/32-bit and IEEE float; OGG through the NVorbis package).
+// Part of the UnityEngine.Networking stand-in: turns downloaded WAV, OGG Vorbis and MP3 bytes into AudioClips
+// (WAV: PCM 8/16/24/32-bit and IEEE float; OGG through the NVorbis package, MP3 through NLayer).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,17 +63,26 @@ namespace UnityEngine.Networking
         internal static AudioClip Ogg(byte[] bytes, string name)
         {
             using (var reader = new NVorbis.VorbisReader(new MemoryStream(bytes), true))
-            {
-                int channels = reader.Channels, rate = reader.SampleRate;
-                if (channels <= 0 || rate <= 0) throw new InvalidDataException("no Vorbis stream");
-                var all = new List<float>(reader.TotalSamples > 0 ? (int)Math.Min(int.MaxValue / 2, reader.TotalSamples * channels) : 4096);
-                var buffer = new float[4096 * channels];
-                int read;
-                while ((read = reader.ReadSamples(buffer, 0, buffer.Length)) > 0)
-                    for (int i = 0; i < read; i++) all.Add(buffer[i]);
-                if (all.Count < channels) throw new InvalidDataException("empty Vorbis stream");
-                return AudioClip.FromInterleaved(name, all.ToArray(), channels, rate);
-            }
+                return Stream(reader.ReadSamples, reader.Channels, reader.SampleRate, name, "Vorbis");
+        }
+
+        internal static AudioClip Mp3(byte[] bytes, string name)
+        {
+            using (var reader = new NLayer.MpegFile(new MemoryStream(bytes)))
+                return Stream(reader.ReadSamples, reader.Channels, reader.SampleRate, name, "MPEG");
+        }
+
+        /// <summary>Reads a decoder's interleaved samples to the end into one clip.</summary>
+        static AudioClip Stream(Func<float[], int, int, int> readSamples, int channels, int rate, string name, string kind)
+        {
+            if (channels <= 0 || rate <= 0) throw new InvalidDataException("no " + kind + " stream");
+            var all = new List<float>(4096);
+            var buffer = new float[4096 * channels];
+            int read;
+            while ((read = readSamples(buffer, 0, buffer.Length)) > 0)
+                for (int i = 0; i < read; i++) all.Add(buffer[i]);
+            if (all.Count < channels) throw new InvalidDataException("empty " + kind + " stream");
+            return AudioClip.FromInterleaved(name, all.ToArray(), channels, rate);
         }
     }
 }

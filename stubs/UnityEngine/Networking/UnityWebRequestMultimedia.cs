@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Networking.UnityWebRequestMultimedia and DownloadHandlerAudioClip: the file's
-// bytes are decoded into an AudioClip (WAV by a small reader here, OGG Vorbis through NVorbis).
+// bytes are decoded into an AudioClip (WAV by a small reader here, OGG Vorbis through NVorbis, MP3 through NLayer).
 using System;
 using System.IO;
 
@@ -42,10 +42,7 @@ namespace UnityEngine.Networking
                 {
                     case AudioType.WAV: clip = AudioDecoder.Wav(bytes, name); break;
                     case AudioType.OGGVORBIS: clip = AudioDecoder.Ogg(bytes, name); break;
-                    case AudioType.MPEG:
-                        Debug.LogError("Streaming of 'mp3' on this platform is not supported");
-                        error = "Failed to decode audio";
-                        return error;
+                    case AudioType.MPEG: clip = AudioDecoder.Mp3(bytes, name); break;
                     default: throw new InvalidDataException("Unsupported file or audio format.");
                 }
             }
