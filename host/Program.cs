@@ -27,12 +27,15 @@ namespace Host
 
             Boot.Start(dataFolder);
             Debug.Log("Data folder: " + Path.GetFullPath(dataFolder));
+            // The menu loads the saved language itself; any other first scene gets it here.
+            if (scene != "MainMenu") LocalizationManager.instance.LoadLocalizedText(PlayerPrefs.GetInt("languagePref"));
             if (level != null)
             {
-                // Straight into a level, as the menu hands it on (with the language it has loaded).
-                LocalizationManager.instance.LoadLocalizedText(PlayerPrefs.GetInt("languagePref"));
+                // Straight into a level, as the menu hands it on: the save read as at the menu's first start, and the aircraft it stored.
+                Inspector.Add<SteamSync>("SteamSync", null).CloudSync();
                 Level l = LevelLogic.ImportLevel(Path.GetFileName(level), File.ReadAllText(Path.Combine(Path.GetFullPath(dataFolder), level)));
                 l.type = LevelType._community;
+                l.ship = PlayerPrefs.GetInt("aircraft");
                 SongsArray.currentLevel = l;
             }
             SceneManager.LoadScene(scene);

@@ -1,12 +1,14 @@
 // Jobs 1-4 and 13: boot, save and load, level files, languages, Steam.
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Host;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -69,6 +71,23 @@ namespace Game.Tests
             sync.CloudSync();
             Assert.Same(Global.freshSaveData, Global.currentSaveData);
             Assert.Equal(0, Global.currentSaveData.clearedTotal);
+        }
+
+        [Fact]
+        public void HostPlaysALevelWithTheStoredAircraftAndKeepsItsBestScoreInTheSave()
+        {
+            string folder = World.Start();
+            PlayerPrefs.SetInt("aircraft", 2);
+            World.Wav(Path.Combine(folder, "Music", "drive.wav"), 8f, 8000);
+            File.WriteAllText(Path.Combine(folder, "Levels", "drive.txt"), LevelText.Replace("Duration: 1:30", "Duration: 0:08").Replace("BeatDelay: 2", "BeatDelay: 0")
+                .Substring(0, LevelText.IndexOf("EnemiesSpawn:\n") + 14) + "4 5a\n6 5a");
+            Engine.Reset();
+
+            Assert.Equal(0, Program.Main(new[] { folder, "--scene", "GameScene", "--level", "Levels/drive.txt", "--frames", "1500" }));
+            Assert.NotNull(Object.FindObjectOfType<PlayerShip3>());
+            var saved = (SaveData)new BinaryFormatter().Deserialize(File.OpenRead(Path.Combine(folder, "Persistent", "SaveFile.bsav")));
+            int best = (int)saved.comHashTable["Night DriveDriveThe BandAna"];
+            Assert.True(best > 0);
         }
 
         [Fact]
