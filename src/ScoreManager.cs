@@ -147,7 +147,7 @@ public class ScoreManager : MonoBehaviour {
 		// combo maps to exactly maxScore. Example: 2 enemies give maxVirtualScore 100*1 + 100*2 =
 		// 300, so 200 virtual points show as 666666. maxVirtualScore is 0 when the level has no
 		// counted enemies, and then this divides by zero.
-		return Mathf.FloorToInt((float)currentVirtualScore * maxScore / maxVirtualScore);
+		return (int)System.Math.Floor((double)currentVirtualScore * maxScore / maxVirtualScore);
 	}
 
 	//LEVEL START

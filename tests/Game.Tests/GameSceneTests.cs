@@ -285,15 +285,16 @@ namespace Game.Tests
         [Fact]
         public void AClearedLevelShowsItsStarsAndSavesTheBestPlay()
         {
-            Level level = Play.Level("4 5a\n6 5a\n8 5a", LevelType._official);
+            // Nine counted enemies, all shot down at full combo: exactly the maximum, a perfect.
+            Level level = Play.Level("4 5a\n6 5a\n8 5a\n10 5a\n12 5a\n14 5a\n16 5a\n18 5a\n20 5a", LevelType._official);
             Inspector.Add<SteamSync>("SteamSync", null).CloudSync();
             Engine.Step();
             var score = Play.Find<ScoreManager>();
             var victory = Play.Field<GameObject>(score, "victoryPanel");
-            World.RunUntil(() => victory.activeSelf, 15f);
+            World.RunUntil(() => victory.activeSelf, 25f);
             Assert.True(Play.Field<GameObject>(score, "victoryMode_Cleared").activeSelf);
             Assert.Equal(1000000.ToString("N0"), Play.Text(score, "victoryScore"));
-            Assert.Equal("x3", Play.Text(score, "victoryStats_Kills"));
+            Assert.Equal("x9", Play.Text(score, "victoryStats_Kills"));
             var stars = Play.Field<Image[]>(score, "victoryStars");
             World.RunUntil(() => stars.All(i => i.color == Color.yellow), 2f);
             Assert.Equal(new[] { "star1", "star2", "star3" }, Play.Find<GameSceneSFX>().GetComponent<AudioSource>().oneShots.Select(o => o.clip.name).Where(n => n.StartsWith("star")));
