@@ -186,11 +186,12 @@ namespace Host
                 .Set("contentHolder", content).Set("ship", skineables[0]).Set("ufo", skineables[1]).Set("rocket", skineables[2])
                 .Set("SkinShipList", Skins()).Set("SkinUfoList", Skins()).Set("SkinRocketList", Skins());
 
-            // The other panels, corner buttons and the editor's locked panel.
             // How-to: the two tutorials, open from the start; opening the panel checks them, as a level tab does its levels.
             GameObject panelHowTo = Panel("PanelHowTo", canvas);
             foreach (LevelType tutorial in new[] { LevelType._tutorial_control, LevelType._tutorial_enemies })
                 Inspector.Wire(howTo.onValueChanged, OfficialButton(panelHowTo.transform, menu, tutorial.ToString().Substring(1), 0, tutorial), "DependencyCheck", null);
+
+            // The other panels, corner buttons and the editor's locked panel.
             GameObject editor = Panel("PanelEditor", canvas), exit = Panel("PanelExitConfirm", canvas), discord = Inspector.Node("PanelDiscord", canvas);
             Inspector.Button("Back", editor.transform, menu, "EditorClose", null);
             Inspector.Button("Confirm", exit.transform, menu, "ButtonExit_Confirm", null);
