@@ -79,8 +79,8 @@ namespace Game.Tests
             string folder = World.Start();
             PlayerPrefs.SetInt("aircraft", 2);
             World.Wav(Path.Combine(folder, "Music", "drive.wav"), 8f, 8000);
-            File.WriteAllText(Path.Combine(folder, "Levels", "drive.txt"), LevelText.Replace("Duration: 1:30", "Duration: 0:08").Replace("BeatDelay: 2", "BeatDelay: 0")
-                .Substring(0, LevelText.IndexOf("EnemiesSpawn:\n") + 14) + "4 5a\n6 5a");
+            string header = LevelText.Substring(0, LevelText.IndexOf("EnemiesSpawn:\n") + 14).Replace("Duration: 1:30", "Duration: 0:08").Replace("BeatDelay: 2", "BeatDelay: 0");
+            File.WriteAllText(Path.Combine(folder, "Levels", "drive.txt"), header + "4 5a\n6 5a");
             Engine.Reset();
 
             Assert.Equal(0, Program.Main(new[] { folder, "--scene", "GameScene", "--level", "Levels/drive.txt", "--frames", "1500" }));
