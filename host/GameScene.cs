@@ -153,11 +153,11 @@ namespace Host
                 .Set("shipTiltForce", 3f).Set("shipTiltLookDistance", 5f).Set("shipTiltLookAcceleration", 0.2f).Set("shipCameraSpeed", 5f)
                 .Set("shipCameraTiltAcceleration", 0.1f).Set("shipCameraTiltForce", 5f).Set("HUDCameraTiltAcceleration", 0.1f).Set("HUDCameraTiltForce", 5f);
 
-            // The Destroyer behind the ship: caves and passed enemies end there.
+            // The Destroyer behind the ship: caves, passed enemies and energy orbs end there.
             var destroyer = Inspector.Add<Destroyer>("Destroyer", null);
             destroyer.transform.position = new Vector3(0f, 0.25f, -10f);
             Trigger(destroyer.gameObject, new Vector3(8f, 8f, 1f));
-            destroyer.caves = destroyer.enemies = true;
+            destroyer.caves = destroyer.enemies = destroyer.bullets = true;
             destroyer.Set("scoreManager", score).Set("enemiesSpawner", spawner).Set("HUD", hudManager);
 
             var level = LevelLogic.ImportLevel("test.txt", TestLevel);
@@ -292,13 +292,13 @@ namespace Host
             return t;
         }
 
-        /// <summary>A special attack's carrier: a Destroyer that scores every enemy it sweeps.</summary>
+        /// <summary>A special attack's carrier: a Destroyer that scores every enemy and energy orb it sweeps.</summary>
         static GameObject Special(string name, Vector3 size)
         {
             GameObject go = Inspector.Prefab(name);
             Trigger(go, size);
             var d = go.AddComponent<Destroyer>();
-            d.enemies = d.givePoints = true;
+            d.enemies = d.bullets = d.givePoints = true;
             return go;
         }
 

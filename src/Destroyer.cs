@@ -59,7 +59,7 @@ public class Destroyer : MonoBehaviour {
                 }
             }
         }
-        else if (col.name.Contains("Orb")) //Destruir el proyectil-enemigo orbe de energia
+        else if (bullets && col.name.Contains("Orb")) //Destruir el proyectil-enemigo orbe de energia
         {
             var auxEnergyOrb = col.GetComponent<EnemyEnergyOrb>();
             // A name containing "Orb" does not guarantee the component, so a missing one is

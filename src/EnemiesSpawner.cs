@@ -367,6 +367,7 @@ public class EnemiesSpawner : MonoBehaviour{
                 // The short delay leaves them in place until after this frame.
                 Destroy(go, 0.01f);
             }  
+            activePreSpawnParticles.Clear();
         }
 
         if (!onlyClear)
@@ -375,13 +376,12 @@ public class EnemiesSpawner : MonoBehaviour{
 
             foreach (Vector2 ppt in auxPulse.pptList)
             {
-                // Unlike SpawnEnemies, no type check is done here, so type 0 or above the type
-                // count throws.
                 GameObject auxParticles = Instantiate(preSpawnParticles, grid[Mathf.FloorToInt(ppt.x - 1)].position, Quaternion.Euler(0, 90, 0));
                 ParticleSystem auxParticleSystem = auxParticles.GetComponent<ParticleSystem>();
                 ParticleSystem.MainModule psmain = auxParticleSystem.main;
 
-                psmain.startColor = enemyTypeColors[(Mathf.FloorToInt(ppt.y - 1))];
+                // Type 0 or above the type count spawns nothing (see SpawnEnemies): its warning keeps the default colour.
+                if (ppt.y >= 1 && ppt.y <= enemyTypeColors.Length) { psmain.startColor = enemyTypeColors[(Mathf.FloorToInt(ppt.y - 1))]; }
 
                 auxParticleSystem.Clear();
                 // Pre-simulating a full duration makes the warning appear fully formed at once.

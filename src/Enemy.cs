@@ -53,6 +53,7 @@ public abstract class Enemy : Ship, IPooleable
             flashRend.material.color = enemyColor;
             flashRend.material.SetColor("_EmissionColor", enemyColor);
             Destroy(flash, 2f);
+            Destroy(flashRend.material, 2f);
         }
 
         // base.Start here calls Ship's Start directly, so this class's snapshot in Start is not

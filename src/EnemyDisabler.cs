@@ -8,8 +8,9 @@ public class EnemyDisabler : Enemy
     [SerializeField] private Transform laneLockerCurrent;
     public override void OnSpawn()
     {
-        // Later lives make a new locker. The first life uses the serialized laneLockerCurrent.
-        if (respawns > 0)
+        // Later lives make a new locker once the last one was left behind. The first life uses the
+        // serialized laneLockerCurrent.
+        if (respawns > 0 && (laneLockerCurrent == null || laneLockerCurrent.parent != transform))
         {
             laneLockerCurrent = Instantiate(laneLockerPrefab, transform.position, Quaternion.identity, transform);
         }

@@ -59,14 +59,6 @@ public class GameManager : MonoBehaviour {
             actualLevel = testLevelPublic;
 
             ass.clip = actualLevel.song;
-
-            metronome.CalculateIntervals();
-
-            //In case the pulse count starts on 0, we need to spawn the particles by this beat coroutine as beat1 doesn't exist;
-            if (actualLevel.pulseList[0].spawnTick == 0)
-            {
-                StartCoroutine(PreBeatParticlesCorou());
-            }
         }
         else
         {
@@ -84,6 +76,18 @@ public class GameManager : MonoBehaviour {
         metronome.Bpm = actualLevel.songBPM;
         // songBeatDelay is in seconds and OffsetMS in milliseconds, hence the 1000 factor.
         metronome.OffsetMS = actualLevel.songBeatOffset + (actualLevel.songBeatDelay * 1000f);
+
+        // The test level's ticks come from its own BPM and offset, so they are calculated once these are set.
+        if (SongsArray.currentLevel == null)
+        {
+            metronome.CalculateIntervals();
+
+            //In case the pulse count starts on 0, we need to spawn the particles by this beat coroutine as beat1 doesn't exist;
+            if (actualLevel.pulseList[0].spawnTick == 0)
+            {
+                StartCoroutine(PreBeatParticlesCorou());
+            }
+        }
 
         StartCoroutine(PlayMusic());
 
@@ -192,6 +196,7 @@ public class GameManager : MonoBehaviour {
                 }
                 
             }
+            www.Dispose();
 
             // On failure song is null, and the level still plays on with no clip.
             actualLevel.song = song;

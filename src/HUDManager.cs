@@ -308,10 +308,8 @@ public class HUDManager : MonoBehaviour
         // Fade-in
         float count = 0f;
         float duration = 0.5f;
-        // count is advanced by deltaTime / duration, so it runs as a 0..1 curve time, but the loop
-        // stops once it reaches duration (0.5); with duration 0.5 the curve is sampled over about
-        // 0 to 0.5 and takes about 0.25 s.
-        while (count < duration)
+        // count is advanced by deltaTime / duration, so it runs as a 0..1 curve time over duration.
+        while (count < 1f)
         {
             count += Time.deltaTime / duration;
             damageEffect.alpha = effectCurve.Evaluate(count);

@@ -49,7 +49,7 @@ public class Laser : MonoBehaviour, IPooleable
         Vector3 pos = new Vector3(transform.position.x, transform.position.y, transform.position.z-rayCastLengthBackward);
         // The cast starts rayCastLengthBackward behind the laser so enemies slightly behind it can
         // still be hit.
-        if (Physics.SphereCast(pos, rayCastRadius, Vector3.forward, out RaycastHit hit, transform.position.z+rayCastLengthForward, enemiesLayerMask))
+        if (Physics.SphereCast(pos, rayCastRadius, Vector3.forward, out RaycastHit hit, rayCastLengthBackward+rayCastLengthForward, enemiesLayerMask))
         {
             Hit(hit.collider);
             StartCoroutine(Animation(hit.collider.transform.position));
@@ -70,9 +70,8 @@ public class Laser : MonoBehaviour, IPooleable
         }
         else
         {
-            // With no hit the beam ends at the absolute depth rayCastLengthForward, not relative
-            // to the origin.
-            end = new Vector3(origin.x, origin.y, rayCastLengthForward);
+            // With no hit the beam ends rayCastLengthForward ahead of the origin.
+            end = new Vector3(origin.x, origin.y, origin.z + rayCastLengthForward);
         }
         Vector3[] positions = new Vector3[2] { origin, end };
 

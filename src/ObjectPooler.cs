@@ -50,10 +50,10 @@ public class ObjectPooler : MonoBehaviour
     {
         if (poolDic.ContainsKey(prefab.name))
         {
-            // The queue works as a ring: spawned objects go back to the tail. If the head is still
-            // active, every pooled object is assumed to be in use, so the pool grows instead of
-            // reusing one.
-            if (!poolDic[prefab.name].Peek().activeSelf)
+            // The queue works as a ring: spawned objects go back to the tail. If the queue is empty
+            // or its head is still active, every pooled object is assumed to be in use, so the pool
+            // grows instead of reusing one.
+            if (poolDic[prefab.name].Count > 0 && !poolDic[prefab.name].Peek().activeSelf)
             {
                 GameObject temp = poolDic[prefab.name].Dequeue();
                 temp.transform.position = position;

@@ -394,8 +394,6 @@ public class PauseMenuManager : MonoBehaviour
             masterVolumeSlider.Select();
             DeactivateSelectors();
             settingsSelect.SetActive(true);
-            // Unlike the other panels, closing settings does not set navigation back to Automatic,
-            // so the left buttons stay without navigation until resume or another panel is closed.
             SetNavigationGroup(false);
         }
         else
@@ -403,6 +401,7 @@ public class PauseMenuManager : MonoBehaviour
             DeactivateSelectors();
             DeactivateRightPanels();
             settingsButton.Select();
+            SetNavigationGroup(true);
         }
     }
 

@@ -134,6 +134,8 @@ public class ScoreManager : MonoBehaviour {
 	Quaternion initialComboTextRotation;
 	//Avoid score anim overlap
 	Coroutine addScoreAnimCorou;
+	Coroutine addComboAnimCorou;
+	Coroutine resetComboAnimCorou;
 
 	//CHEATS
 	[SerializeField] public bool cheatsEnable;
@@ -145,8 +147,9 @@ public class ScoreManager : MonoBehaviour {
 	private int currentScore() {
 		// Display score is scaled so a run with every counted enemy killed at the highest possible
 		// combo maps to exactly maxScore. Example: 2 enemies give maxVirtualScore 100*1 + 100*2 =
-		// 300, so 200 virtual points show as 666666. maxVirtualScore is 0 when the level has no
-		// counted enemies, and then this divides by zero.
+		// 300, so 200 virtual points show as 666666. A level with no counted enemies has
+		// maxVirtualScore 0 and, with none to miss, scores maxScore.
+		if (maxVirtualScore == 0f) { return (int)maxScore; }
 		return (int)System.Math.Floor((double)currentVirtualScore * maxScore / maxVirtualScore);
 	}
 
@@ -376,13 +379,10 @@ public class ScoreManager : MonoBehaviour {
 				comboParticles.randomSeed = ((uint)(Random.Range(0, uint.MaxValue-1)));
 			}
 			comboParticles.Emit(30);
+			if (addComboAnimCorou != null) { StopCoroutine(addComboAnimCorou); }
 			if (currentCombo != maxCombo) {
-				// StopCoroutine is given a new enumerator instance here, so the running animation
-				// is not the one being stopped.
-				StopCoroutine(AddComboAnim());
-				StartCoroutine(AddComboAnim());
+				addComboAnimCorou = StartCoroutine(AddComboAnim());
 			} else {
-				StopCoroutine(AddComboAnim());
 				// At maxCombo the looping wobble runs until ResetCombo clears maxScoreAnimPlaying.
 				maxScoreAnimPlaying = true;
 				resetComboAnimPlaying = false;
@@ -427,13 +427,13 @@ public class ScoreManager : MonoBehaviour {
 		if (currentCombo < 1) {
 			currentCombo = 1;
 		}
-		// Clearing both flags ends the max-combo loop and any running reset animation at their
-		// next check, before the new reset animation starts.
+		// Clearing the flag ends the max-combo loop at its next check; a running reset animation
+		// is stopped before the new one starts.
 		maxScoreAnimPlaying = false;
 		resetComboAnimPlaying = false;
-		StopCoroutine(ResetComboAnim());
+		if (resetComboAnimCorou != null) { StopCoroutine(resetComboAnimCorou); }
 		resetComboAnimPlaying = true;
-		StartCoroutine(ResetComboAnim());
+		resetComboAnimCorou = StartCoroutine(ResetComboAnim());
 	}
 	IEnumerator ResetComboAnim() {
 		//Scale out
@@ -564,12 +564,10 @@ public class ScoreManager : MonoBehaviour {
 				if (EventSystem.current.currentSelectedGameObject == null) {
 					Selectable[] sArray = FindObjectsOfType<Selectable>();
 					GameObject go = null;
-					float height = 0f;
+					float height = float.MinValue;
 					foreach (Selectable s in sArray) {
 						if (s.interactable) {
 							if (s.navigation.mode != UnityEngine.UI.Navigation.Mode.None) {
-								// height starts at 0, so selectables at or below y = 0 are never
-								// chosen.
 								if (s.transform.position.y > height) {
 									go = s.gameObject;
 									height = go.transform.position.y;

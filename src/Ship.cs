@@ -31,7 +31,7 @@ public abstract class Ship : MonoBehaviour {
 			if (shieldVisual != null) {
 				DestroyShield ();
 			}
-		} else {
+		} else if (shieldBroken) {
 			health -= damage;
 			if (health <= 0) {
 				DestroySelf (false);

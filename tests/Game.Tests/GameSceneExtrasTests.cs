@@ -57,6 +57,9 @@ namespace Game.Tests
             Assert.Equal(0.3f, PlayerPrefs.GetFloat("MasterVolume"));
             Assert.Equal("false", PlayerPrefs.GetString("depthPerception"));
             Assert.Equal("false", PlayerPrefs.GetString("shipFireSound"));
+            // Closing the settings gives the left buttons their navigation back.
+            Click("Settings");
+            Assert.Equal(Navigation.Mode.Automatic, GameObject.Find("Resume").GetComponent<Button>().navigation.mode);
 
             Click("Restart");
             Click("RestartConfirm");

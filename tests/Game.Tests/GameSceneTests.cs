@@ -103,6 +103,22 @@ namespace Game.Tests
             Assert.False(victory.activeSelf);
             World.RunUntil(() => victory.activeSelf, 5f);
             World.NoErrors();
+
+            // A slot of a type with no enemy (j) spawns nothing; its warning shows, and the next pulse still comes.
+            Play.Level("2 5j\n4 5a");
+            spawner = Play.Find<EnemiesSpawner>();
+            World.RunUntil(() => spawner.currentEnemies.Count == 1, 5f);
+            World.NoErrors();
+
+            // The inspector's test level (no level handed on) times a tick-0 pulse's warning from its own BPM and delay.
+            World.Start();
+            SceneManager.LoadScene("GameScene");
+            Level test = LevelLogic.ImportLevel("test.txt", string.Format(Play.Header, "test.wav", 1, 0, "Medium", "0/1") + "0 5a");
+            test.song = Boot.Clip("test", 20f);
+            Play.Find<GameManager>().testLevelPublic = test;
+            Engine.RunSeconds(1.2f);
+            Assert.DoesNotContain(Play.All<ParticleSystem>(), p => p.name.StartsWith("WarningParticles"));
+            World.RunUntil(() => Play.All<ParticleSystem>().Any(p => p.name.StartsWith("WarningParticles")), 0.5f);
         }
 
         [Fact]
@@ -174,6 +190,15 @@ namespace Game.Tests
             Assert.Equal(kills + 1, Play.Field<int>(score, "totalKills"));
             Assert.Equal(2f, ship.health);
             World.NoErrors();
+
+            // An alternator reused from the pool toggles its doors once a beat.
+            Play.Level("2 3c\n4 3c");
+            World.RunUntil(() => Play.Find<EnemyAlternator>() != null, 4f);
+            alternator = Play.Find<EnemyAlternator>();
+            alternator.DestroySelf(true);
+            World.RunUntil(() => alternator.gameObject.activeSelf, 2f);
+            Engine.RunSeconds(0.2f);
+            Assert.Single(GameManager.beat1.GetInvocationList(), d => d.Target == alternator);
         }
 
         [Fact]
@@ -264,6 +289,15 @@ namespace Game.Tests
             Assert.Equal("Night Drive - Ana", Play.Text(score, "defeatTitleAuthor"));
             World.RunUntil(() => Time.timeScale == 1f, 1f);
             World.NoErrors();
+
+            // An enemy's shield takes a hit smaller than itself; the hull is left whole.
+            Play.Level("4 1a");
+            Play.Find<EnemiesSpawner>().enemyTypeScripts[0].shield = 2f;
+            World.RunUntil(() => Play.Find<Enemy1>() != null, 4f);
+            Engine.Step();
+            var shielded = Play.Find<Enemy1>();
+            shielded.Hit(1f);
+            Assert.Equal(new[] { 1f, 2f }, new[] { shielded.shield, shielded.health });
         }
 
         [Fact]
@@ -280,6 +314,15 @@ namespace Game.Tests
             Assert.Contains(Play.Field<AudioSource>(hud, "ass").oneShots, s => s.clip.name == "missedEnemy");
             World.RunUntil(() => Play.Text(score, "comboText") == "x 1", 1f);
             World.NoErrors();
+
+            // A Destroyer that takes caves only leaves energy orbs alone.
+            Play.Level("4 1g");
+            var destroyer = Play.Find<Destroyer>();
+            destroyer.enemies = destroyer.bullets = false;
+            World.RunUntil(() => Play.Find<EnemyEnergyOrb>() != null, 4f);
+            var orb = Play.Find<EnemyEnergyOrb>();
+            World.RunUntil(() => orb.transform.position.z < destroyer.transform.position.z - 2f, 8f);
+            Assert.True(orb.gameObject.activeSelf);
         }
 
         [Fact]
@@ -321,6 +364,15 @@ namespace Game.Tests
             Assert.Equal(Color.red, Play.Field<Text>(score, "victoryScore").color);
             Assert.False(Global.currentSaveData.comHashTable.ContainsKey(level.hash));
             Assert.False(File.Exists(Global.saveFilePath));
+
+            // With no counted enemy (a rock that passes) the level clears at the maximum.
+            Play.Level("4 1b");
+            Engine.Step();
+            score = Play.Find<ScoreManager>();
+            victory = Play.Field<GameObject>(score, "victoryPanel");
+            World.RunUntil(() => victory.activeSelf, 15f);
+            Assert.True(Play.Field<GameObject>(score, "victoryMode_Cleared").activeSelf);
+            Assert.Equal(1000000.ToString("N0"), Play.Text(score, "victoryScore"));
         }
 
         [Fact]
