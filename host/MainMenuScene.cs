@@ -104,6 +104,7 @@ namespace Host
             {
                 var bar = Inspector.Node("Bar" + i, details.transform).AddComponent<RectTransform>();
                 bar.position = new Vector3(i - 2, 0f, 0f);
+                bar.sizeDelta = new Vector2(0.5f, 0f);
                 bars.Add(bar);
             }
             details.AddComponent<InfoPanelVerticalBarras>().Set("waveSpeed", 0.2f).Set("waveHeight", 100f).Set("waveSmoothness", 0.05f)

@@ -62,10 +62,13 @@ public class Global : MonoBehaviour {
     /// </summary>
     private void OnEnable()
     {
+        // A later copy, which Awake is destroying, leaves the statics of the first one as they are.
+        if (Instance != this) { return; }
+
         Debug.Log("Globals Set");
 
-        // Runs on every enable, so all statics are reset each time. SetGlobals must run first
-        // because CheckDirectories reads the paths it sets.
+        // Runs on every enable of the first instance, so all statics are reset each time.
+        // SetGlobals must run first because CheckDirectories reads the paths it sets.
         SetGlobals();
         CheckDirectories();
     }

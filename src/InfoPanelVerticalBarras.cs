@@ -31,18 +31,18 @@ public class InfoPanelVerticalBarras : MonoBehaviour
             // Heights are computed from the previous step's wave positions, because waves is
             // rebuilt only at the end of this method.
             float xDis = verticalBarras[i].position.x - transform.position.x;
-            verticalBarras[i].sizeDelta = new Vector2(verticalBarras[i].position.x, Height(xDis));
+            verticalBarras[i].sizeDelta = new Vector2(verticalBarras[i].sizeDelta.x, Height(xDis));
         }
 
         for (int i = 0; i < wavesRight.Count; i++)
         {
             wavesRight[i] += waveSpeed;
-            if (wavesRight[i] > waveXLimit) wavesRight.RemoveAt(i);
+            if (wavesRight[i] > waveXLimit) wavesRight.RemoveAt(i--);
         }
         for (int i = 0; i < wavesLeft.Count; i++)
         {
             wavesLeft[i] -= waveSpeed;
-            if (wavesLeft[i] < -waveXLimit) wavesLeft.RemoveAt(i);
+            if (wavesLeft[i] < -waveXLimit) wavesLeft.RemoveAt(i--);
         }
 
         // Both directions are merged into one list so Height only has to find the nearest wave.

@@ -71,8 +71,8 @@ public class LocalizationManager : MonoBehaviour {
             }
 
             Debug.Log ("Data loaded, dictionary contains: " + localizedText.Count + " entries");
-            if(OnLanguageChange != null) OnLanguageChange();
             currentLanguage = language;
+            if(OnLanguageChange != null) OnLanguageChange();
         }
         else{
             Debug.LogError("CANNOT FIND LANGUAGE FILE");

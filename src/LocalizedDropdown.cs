@@ -45,4 +45,9 @@ public class LocalizedDropdown : MonoBehaviour {
         LocalizationManager.OnLanguageChange -= SetText;
         TransitionManager.OnTransitionStart -= Unsubscribe;
     }
+
+    void OnDestroy()
+    {
+        Unsubscribe();
+    }
 }

@@ -30,9 +30,14 @@ public class LocalizedText : MonoBehaviour
 
     void Unsubscribe()
     {
-        // Both handlers are detached once a transition starts, so the static events keep no
-        // reference to this object afterwards.
+        // Both handlers are detached once a transition starts, or when this object is destroyed,
+        // so the static events keep no reference to this object afterwards.
         LocalizationManager.OnLanguageChange -= SetText;
         TransitionManager.OnTransitionStart -= Unsubscribe;
+    }
+
+    void OnDestroy()
+    {
+        Unsubscribe();
     }
 }

@@ -1757,8 +1757,8 @@ public class MainMenuScript : MonoBehaviour
                 www = UnityWebRequestMultimedia.GetAudioClip(url, AudioType.MPEG);
             }
 
-            // If the file name has no .ogg, .wav or .mp3 in it, www is still null here and this
-            // line throws, ending the coroutine without playing a preview.
+            // A file name with no .ogg, .wav or .mp3 in it has no request, and no preview.
+            if (www == null) { yield break; }
             yield return www.SendWebRequest();
 
             if (www.isNetworkError)
@@ -1768,7 +1768,8 @@ public class MainMenuScript : MonoBehaviour
             else
             {
                 AudioClip clip = DownloadHandlerAudioClip.GetContent(www);
-                SongsArray.currentLevel.song = clip;
+                // The clip is this level's; it plays only while the level is still the one selected.
+                level.song = clip;
 
                 BufferedSong toPlay;
                 toPlay.song = clip;
@@ -1777,8 +1778,9 @@ public class MainMenuScript : MonoBehaviour
                 // offset gives 1520.
                 toPlay.songOffset = ((level.songBeatDelay * 1000) + level.songBeatOffset);
 
-                nowPlaying.Play(toPlay);
+                if (SongsArray.currentLevel == level) { nowPlaying.Play(toPlay); }
             }
+            www.Dispose();
         }
         else
         {

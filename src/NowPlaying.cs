@@ -113,6 +113,12 @@ public class NowPlaying : MonoBehaviour
             StopCoroutine(currentFadeTo);
         }
 
+        // The faded-out song does not lead on to the next one.
+        if (currentSongEndTrigger != null)
+        {
+            StopCoroutine(currentSongEndTrigger);
+        }
+
         currentFadeTo = StartCoroutine(FadeOutCorou(fadeSoundDuration));
     }
 

@@ -25,15 +25,15 @@ public static class SaveLoad
 
         FileStream saveFile;
 
-        if (!File.Exists(Global.saveFilePath))
+        if (!File.Exists(path))
         {
-            Debug.Log("Saving new file on path: " + Global.saveFilePath);
-            saveFile = File.Create(Global.saveFilePath);
+            Debug.Log("Saving new file on path: " + path);
+            saveFile = File.Create(path);
         }
         else
         {
-            Debug.Log("Saving on existing file on path: " + Global.saveFilePath);
-            saveFile = File.Open(Global.saveFilePath, FileMode.Open);
+            Debug.Log("Saving on existing file on path: " + path);
+            saveFile = File.Open(path, FileMode.Truncate);
         }
 
         BinaryFormatter bf = new BinaryFormatter();
@@ -53,11 +53,11 @@ public static class SaveLoad
                 {
                     if (upload)
                     {
-                        byte[] saveBytes = File.ReadAllBytes(Global.saveFilePath);
+                        byte[] saveBytes = File.ReadAllBytes(path);
 
-                        // The cloud copy is stored under Global.saveFile with the same bytes as
-                        // the local file.
-                        if (SteamRemoteStorage.FileWrite(Global.saveFile, saveBytes, saveBytes.Length))
+                        // The cloud copy is stored under the local file's name (Global.saveFile
+                        // for the save file) with the same bytes as the local file.
+                        if (SteamRemoteStorage.FileWrite(Path.GetFileName(path), saveBytes, saveBytes.Length))
                         {
                             Debug.Log("SaveFile upload successful");
                         }

@@ -115,8 +115,15 @@ public class SteamProfile : MonoBehaviour
                 byte[] buffer = new byte[4 * (int)width * (int)height];
                 Steamworks.SteamUtils.GetImageRGBA(avatarInt, buffer, 4 * (int)width * (int)height);
 
+                // Steam gives the rows top to bottom and the texture takes them bottom to top.
+                byte[] flipped = new byte[buffer.Length];
+                for (int row = 0; row < (int)height; row++)
+                {
+                    System.Array.Copy(buffer, row * 4 * (int)width, flipped, ((int)height - 1 - row) * 4 * (int)width, 4 * (int)width);
+                }
+
                 fetchedAvatar = new Texture2D((int)width, (int)height, TextureFormat.RGBA32, false);
-                fetchedAvatar.LoadRawTextureData(buffer);
+                fetchedAvatar.LoadRawTextureData(flipped);
                 fetchedAvatar.Apply();
 
                 steamImage.sprite = Sprite.Create(fetchedAvatar, rect, pivot);

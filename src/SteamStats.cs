@@ -84,8 +84,8 @@ public class SteamStats : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the flag so the next StoreStats call sends again; if this callback never fires, later
-    /// stores are skipped.
+    /// Clears the flag so the next StoreStats call sends again; a store call that fails, and so
+    /// brings no callback, clears it at once.
     /// </summary>
     private void OnUserStatsStored(UserStatsStored_t result)
     {
@@ -123,7 +123,7 @@ public class SteamStats : MonoBehaviour
             isStoring = true;
             yield return new WaitForSecondsRealtime(1f);
             Debug.Log("Storing Stats Called ==>");
-            SteamUserStats.StoreStats();
+            isStoring = SteamUserStats.StoreStats();
         }
     }
     

@@ -170,7 +170,9 @@ namespace Game.Tests
             Assert.Equal("0:06", F<Text>(menu, "levelDetailsSongLength").text);
             Assert.Equal(800000.ToString("N0"), F<Text>(menu, "levelDetailsBestScore").text);
             Assert.Equal(new[] { true, true, false }, F<Image[]>(menu, "levelDetailsStars").Select(s => s.color == F<Color>(menu, "levelDetailsStarsLit")));
-            Assert.Contains(F<List<RectTransform>>(Object.FindObjectOfType<InfoPanelVerticalBarras>(), "verticalBarras"), b => b.sizeDelta.y > 0f);
+            var bars = F<List<RectTransform>>(Object.FindObjectOfType<InfoPanelVerticalBarras>(), "verticalBarras");
+            Assert.Contains(bars, b => b.sizeDelta.y > 0f);
+            Assert.All(bars, b => Assert.Equal(0.5f, b.sizeDelta.x));
             Assert.Same(source.clip, SongsArray.currentLevel.song);
             Assert.Equal(120.0, metronome.Bpm);
             Assert.Equal(520.0, metronome.OffsetMS);
@@ -183,6 +185,15 @@ namespace Game.Tests
             // The tone raises the sound-wave cube of its band.
             Assert.Contains(F<List<Transform>>(Object.FindObjectOfType<MainMenuSoundWaves>(), "cubes"), c => c.localScale.y > 0.01f);
             World.NoErrors();
+
+            // An official level chosen while the community song still loads keeps its own song.
+            SongButtonOfficial first = F<GameObject>(menu, "ofiEasyButtonsPanel").GetComponentsInChildren<SongButtonOfficial>(true)[0];
+            first.DependencyCheck();
+            CommunityButtons(menu).Single().GetComponent<Button>().onClick.Invoke();
+            first.GetComponent<Button>().onClick.Invoke();
+            Engine.RunSeconds(0.5f);
+            Assert.Same(first.song, SongsArray.currentLevel.song);
+            Assert.Same(first.song, source.clip);
         }
 
         [Fact]
@@ -394,6 +405,11 @@ namespace Game.Tests
             World.RunUntil(() => source.isPlaying, 3f);
             Assert.True(source.time < 0.1f);
             World.NoErrors();
+
+            // A faded-out song leads on to no other.
+            Object.FindObjectOfType<NowPlaying>().FadeOut(0.5f);
+            Engine.RunSeconds(source.clip.length + 3f);
+            Assert.False(source.isPlaying);
         }
 
         [Fact]

@@ -33,6 +33,14 @@ namespace Game.Tests
             SceneManager.LoadScene("LevelEditor");
             SceneManager.LoadScene("MainMenu");
             Assert.True(Global.Instance && SteamStats.Instance && LocalizationManager.instance && TransitionManager.Instance);
+
+            // A second copy in a scene goes and leaves the progress in memory alone.
+            Engine.Step();
+            Global.currentSaveData.clearedTotal = 2;
+            Global copy = Inspector.Add<Global>("Global", null);
+            Engine.Step();
+            Assert.False(copy);
+            Assert.Equal(2, Global.currentSaveData.clearedTotal);
         }
 
         [Fact]
@@ -48,6 +56,13 @@ namespace Game.Tests
             Assert.True(SaveLoad.Save(data, Global.saveFilePath));
             Assert.True(File.Exists(Global.saveFilePath));
             Assert.Equal(File.ReadAllBytes(Global.saveFilePath), File.ReadAllBytes(Path.Combine(SteamRemoteStorage.Folder, "SaveFile.bsav")));
+            // Another path is a file of its own, here and in the cloud.
+            byte[] main = File.ReadAllBytes(Global.saveFilePath);
+            data.stars = 8;
+            Assert.True(SaveLoad.Save(data, Path.Combine(Path.GetDirectoryName(Global.saveFilePath), "Slot2.bsav")));
+            Assert.Equal(main, File.ReadAllBytes(Global.saveFilePath));
+            Assert.Equal(main, File.ReadAllBytes(Path.Combine(SteamRemoteStorage.Folder, "SaveFile.bsav")));
+            data.stars = 7;
 
             int loaded = 0;
             SaveLoad.gameLoaded += () => loaded++;
@@ -156,6 +171,12 @@ namespace Game.Tests
             Assert.Equal("Difícil", label.text);
             Assert.Equal(1, LocalizationManager.instance.currentLanguage);
             Assert.Equal("missing_loc", unknown.text);
+
+            // A label destroyed in its scene lets go of the language event.
+            LocalizedText gone = unknown.GetComponent<LocalizedText>();
+            Object.Destroy(unknown.gameObject);
+            Engine.Step();
+            Assert.DoesNotContain(LocalizationManager.OnLanguageChange.GetInvocationList(), d => d.Target == gone);
             World.NoErrors();
         }
 
@@ -173,6 +194,15 @@ namespace Game.Tests
             Assert.False(SteamStats.Instance.GetAchv(SteamEnumAchv.API_achv_destroyer));
             World.RunUntil(() => File.Exists(SteamUserStats.FilePath), 2f);
             Assert.Contains("API_clears 5", File.ReadAllText(SteamUserStats.FilePath));
+
+            // A store that fails before the stats are received leaves later stores free to run.
+            Engine.Step();
+            SteamClientSettings.Reset();
+            SteamStats.Instance.StoreStats();
+            Engine.RunSeconds(1.2f);
+            SteamStats.Instance.RetrieveStats();
+            SteamStats.Instance.SetStat(SteamEnumStats.API_clears, 6);
+            World.RunUntil(() => File.ReadAllText(SteamUserStats.FilePath).Contains("API_clears 6"), 2f);
 
             LocalizationManager.instance.LoadLocalizedText(0);
             Global.currentSaveData.clearedTotal = 4;
