@@ -1409,10 +1409,17 @@ public class LevelEditorManager : MonoBehaviour
             }
         
         }
+        www.Dispose();
 
 
-        // Songs must be shorter than 600 s, which is 10 minutes.
-        if (song.length < 600)
+        // Songs must be shorter than 600 s, which is 10 minutes. A song that could not be read
+        // changes nothing.
+        if (song == null)
+        {
+            loadSongPathText.color = Color.red;
+            loadSongPathText.text = LocalizationManager.instance.GetLocalizedValue("editor_catch_error");
+        }
+        else if (song.length < 600)
         {
             if (song != null)
             {
@@ -2186,10 +2193,9 @@ public class LevelEditorManager : MonoBehaviour
             fileName = inputName + ".txt";
         }
 
-        // The cleaned name is remembered for quick save, but the file is written with the name as
-        // typed.
+        // The file is written, and remembered for quick save, under the cleaned name.
         level.fileName = FileNameCleaning(fileName);
-        SaveLevel(Global.levelsPath + fileName);
+        SaveLevel(Global.levelsPath + level.fileName);
     }
 
     /// <summary>
