@@ -380,7 +380,8 @@ public class EnemiesSpawner : MonoBehaviour{
                 ParticleSystem auxParticleSystem = auxParticles.GetComponent<ParticleSystem>();
                 ParticleSystem.MainModule psmain = auxParticleSystem.main;
 
-                // Type 0 or above the type count spawns nothing (see SpawnEnemies): its warning keeps the default colour.
+                // Type 0 or above the type count spawns nothing (see SpawnEnemies): its warning
+                // keeps the default colour.
                 if (ppt.y >= 1 && ppt.y <= enemyTypeColors.Length) { psmain.startColor = enemyTypeColors[(Mathf.FloorToInt(ppt.y - 1))]; }
 
                 auxParticleSystem.Clear();

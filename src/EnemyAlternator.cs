@@ -15,7 +15,8 @@ public class EnemyAlternator : Enemy
     {
         if (respawns > 0)
         {
-            // A reused alternator drops any subscription of its last life; the beat one follows below.
+            // A reused alternator drops any subscription of its last life; the beat one follows
+            // below.
             GameManager.beat1 -= new Beat(ToggleDoor);
         }
         else if (respawns <= 0)

@@ -77,7 +77,8 @@ public class GameManager : MonoBehaviour {
         // songBeatDelay is in seconds and OffsetMS in milliseconds, hence the 1000 factor.
         metronome.OffsetMS = actualLevel.songBeatOffset + (actualLevel.songBeatDelay * 1000f);
 
-        // The test level's ticks come from its own BPM and offset, so they are calculated once these are set.
+        // The test level's ticks come from its own BPM and offset, so they are calculated once
+        // these are set.
         if (SongsArray.currentLevel == null)
         {
             metronome.CalculateIntervals();

@@ -1768,7 +1768,8 @@ public class MainMenuScript : MonoBehaviour
             else
             {
                 AudioClip clip = DownloadHandlerAudioClip.GetContent(www);
-                // The clip is this level's; it plays only while the level is still the one selected.
+                // The clip is this level's; it plays only while the level is still the one
+                // selected.
                 level.song = clip;
 
                 BufferedSong toPlay;
