@@ -198,7 +198,7 @@ namespace Game.Tests
             alternator.DestroySelf(true);
             World.RunUntil(() => alternator.gameObject.activeSelf, 2f);
             Engine.RunSeconds(0.2f);
-            Assert.Single(GameManager.beat1.GetInvocationList(), d => d.Target == alternator);
+            Assert.Single(GameManager.beat1.GetInvocationList(), d => ReferenceEquals(d.Target, alternator));
         }
 
         [Fact]

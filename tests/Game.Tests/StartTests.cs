@@ -176,7 +176,7 @@ namespace Game.Tests
             LocalizedText gone = unknown.GetComponent<LocalizedText>();
             Object.Destroy(unknown.gameObject);
             Engine.Step();
-            Assert.DoesNotContain(LocalizationManager.OnLanguageChange.GetInvocationList(), d => d.Target == gone);
+            Assert.DoesNotContain(LocalizationManager.OnLanguageChange.GetInvocationList(), d => ReferenceEquals(d.Target, gone));
             World.NoErrors();
         }
 
