@@ -364,7 +364,7 @@ public class MainMenuScript : MonoBehaviour
             if (EventSystem.current.currentSelectedGameObject == null)
             {
                 //SELECTION OVERRIDE
-                Selectable[] buttons = FindObjectsOfType<Selectable>() as Selectable[];
+                Selectable[] buttons = FindObjectsOfType<Selectable>();
 
                 GameObject targetObj = null;
                 // Starts at 0, so only Selectables whose world y is above 0 can be chosen.
@@ -1051,7 +1051,7 @@ public class MainMenuScript : MonoBehaviour
         SetNavigationGroup(true);
     }
 
-    IEnumerator PopSlide(Transform pop, Vector3 targetPos, bool type)
+    IEnumerator PopSlide(Transform pop, Vector3 targetPos, bool intoAircraftSelect)
     {
         inputBlock = true;
 
@@ -1069,7 +1069,7 @@ public class MainMenuScript : MonoBehaviour
 
         // true means sliding into aircraft select, where only the Apply button is re-enabled;
         // false restores the main menu buttons and focus.
-        if (type)
+        if (intoAircraftSelect)
         {
             buttonAircraftSelectBack.interactable = true;
         }
@@ -1126,8 +1126,8 @@ public class MainMenuScript : MonoBehaviour
 
         float initialAngle;
         Vector3 axis;
-        // ToAngleAxis ignores the axis sign, so initialAngle is only a good yaw start if the wheel
-        // rotates about +Y; the end of the spin snaps to an exact angle anyway.
+        // The axis is not read, so initialAngle is only a good yaw start if the wheel rotates
+        // about +Y; the end of the spin snaps to an exact angle anyway.
         shipWheel.transform.rotation.ToAngleAxis(out initialAngle, out axis);
 
         LockedPopup(false);
@@ -1241,7 +1241,7 @@ public class MainMenuScript : MonoBehaviour
         Resolution[] resolutions = Screen.resolutions;
         List<Resolution> cleanResList = new List<Resolution>();
         List<string> resolutionsList = new List<string>();
-        int currResPair = 0;
+        int currResIndex = 0;
 
         for (int i = 0; i < resolutions.Length; i++)
         {
@@ -1270,21 +1270,19 @@ public class MainMenuScript : MonoBehaviour
         // leaves it unchanged; an entry with fewer than three tokens would throw here.
         resolutionsList = ResListTrimmingHZ(resolutionsList);
 
-        string curResLabel = currentRes;
-
-        if (resolutionsList.Contains(curResLabel))
+        if (resolutionsList.Contains(currentRes))
         {
-            currResPair = resolutionsList.IndexOf(curResLabel);
+            currResIndex = resolutionsList.IndexOf(currentRes);
         }
         else
         {
             // When the saved or current resolution is not offered, the last entry is selected;
             // with an empty list this sets the dropdown value to -1.
-            currResPair = resolutionsList.Count - 1;
+            currResIndex = resolutionsList.Count - 1;
         }
 
         resolutionDropdown.AddOptions(resolutionsList);
-        resolutionDropdown.value = currResPair;
+        resolutionDropdown.value = currResIndex;
 
         fillingResolutionDropdown = false;
     }
@@ -1304,13 +1302,10 @@ public class MainMenuScript : MonoBehaviour
     /// </summary>
     private List<string> ResListTrimmingHZ(List<string> list)
     {
-        List<string> modifiedList = new List<string>();
-        modifiedList = list;
-
-        for (int i = 0; i < modifiedList.Count; i++)
+        for (int i = 0; i < list.Count; i++)
         {
-            string[] split = modifiedList[i].Split(new char[] { ' ' });
-            modifiedList[i] = split[0] + " " + split[1] + " " + split[2];
+            string[] split = list[i].Split(new char[] { ' ' });
+            list[i] = split[0] + " " + split[1] + " " + split[2];
         }
         return list;
     }
@@ -1679,8 +1674,7 @@ public class MainMenuScript : MonoBehaviour
                 levelStars = ScoreManager.PointsToStars((int)Global.currentSaveData.ofiHashTable[level.hash]);
                 int points = (int)Global.currentSaveData.ofiHashTable[level.hash];
 
-                string text = points.ToString("N0");
-                levelDetailsBestScore.text = text;
+                levelDetailsBestScore.text = points.ToString("N0");
             }
             else
             {
@@ -1694,8 +1688,7 @@ public class MainMenuScript : MonoBehaviour
                 levelStars = ScoreManager.PointsToStars((int)Global.currentSaveData.comHashTable[level.hash]);
                 int points = (int)Global.currentSaveData.comHashTable[level.hash];
 
-                string text = points.ToString("N0");
-                levelDetailsBestScore.text = text;
+                levelDetailsBestScore.text = points.ToString("N0");
             }
             else
             {

@@ -133,12 +133,12 @@ public class SongsArray : MonoBehaviour
     List<FileInfo> SongFileInfos()
     {
         DirectoryInfo DirInf = new DirectoryInfo(Global.musicPath);
-        FileInfo[] tempTxtArray = DirInf.GetFiles();
-        List<FileInfo> mp3Files = new List<FileInfo>();
+        FileInfo[] allFiles = DirInf.GetFiles();
+        List<FileInfo> songFiles = new List<FileInfo>();
         // Keyed by name without extension, so one audio file per song name is kept, chosen in
         // order wav, ogg, mp3.
         Dictionary<string, FileInfo> repeatedFiles = new Dictionary<string, FileInfo>();
-        foreach (FileInfo f in tempTxtArray)
+        foreach (FileInfo f in allFiles)
         {
             if (f.Extension == ".wav")
             {
@@ -147,14 +147,14 @@ public class SongsArray : MonoBehaviour
                 repeatedFiles.Add(f.Name.Remove(f.Name.Length - 4, 4), f);
             }
         }
-        foreach (FileInfo f in tempTxtArray)
+        foreach (FileInfo f in allFiles)
         {
             if (f.Extension == ".ogg" && !repeatedFiles.ContainsKey(f.Name.Remove(f.Name.Length - 4, 4)))
             {
                 repeatedFiles.Add(f.Name.Remove(f.Name.Length - 4, 4), f);
             }
         }
-        foreach (FileInfo f in tempTxtArray)
+        foreach (FileInfo f in allFiles)
         {
             if (f.Extension == ".mp3" && !repeatedFiles.ContainsKey(f.Name.Remove(f.Name.Length - 4, 4)))
             {
@@ -163,10 +163,10 @@ public class SongsArray : MonoBehaviour
         }
         foreach(KeyValuePair<string, FileInfo> kvp in repeatedFiles)
         {
-            mp3Files.Add(kvp.Value);
+            songFiles.Add(kvp.Value);
         }
 
-        return mp3Files;
+        return songFiles;
     }
 
 	IEnumerator FakeLoad()
