@@ -577,7 +577,7 @@ public class LevelEditorManager : MonoBehaviour
         float songTimeTextPos = songTimeText.transform.position.x;
 
         // While following the selected tick, the slider is nudged each step when that tick's UI
-        // button drifts right of the time text, or left of x = 100. The nudge is proportional to
+        // button drifts past 70 units left of the time text, or left of x = 100. The nudge is proportional to
         // its x minus 500. At x = 900 the slider gains 0.0004 per step.
         if (tickUIPrefabDic.ContainsKey(editorSelectedTickNumber) && followSelectedTick)
         {
@@ -766,7 +766,6 @@ public class LevelEditorManager : MonoBehaviour
     {
         foreach (KeyValuePair<int, Pulse> pulseKeyValuePair in pulseDic)
         {
-            int key = pulseKeyValuePair.Key;
             Pulse pulse = pulseKeyValuePair.Value;
 
             // Pulses past the last tick of the current song are not drawn.
@@ -929,7 +928,6 @@ public class LevelEditorManager : MonoBehaviour
         
         foreach (KeyValuePair<int, Pulse> pulseKeyValuePair in pulseDic)
         {
-            int key = pulseKeyValuePair.Key;
             Pulse pulse = pulseKeyValuePair.Value;
 
             if (pulse.spawnTick < tickPhysicPrefabDic.Count)
@@ -1863,7 +1861,7 @@ public class LevelEditorManager : MonoBehaviour
     private float minTope = 0.04f;
     private float decay = 0.15f;
     private List<float> taps = new List<float>(20);
-    private List<float> averages = new List<float>();
+    private List<float> tapIntervals = new List<float>();
 
 
     /// <summary>
@@ -1879,17 +1877,17 @@ public class LevelEditorManager : MonoBehaviour
 
         float suma = 0;
 
-        foreach (float average in averages)
+        foreach (float interval in tapIntervals)
         {
-            suma += average;
+            suma += interval;
         }
 
 
         // Once more than five gaps exist, a pause of twice the mean gap resets the meter. Before
         // that the pause is 2 s.
-        if (averages.Count > 5)
+        if (tapIntervals.Count > 5)
         {
-            time2Wait4Reset = (suma / averages.Count) * 2;
+            time2Wait4Reset = (suma / tapIntervals.Count) * 2;
         }
         else
         {
@@ -1899,7 +1897,7 @@ public class LevelEditorManager : MonoBehaviour
 
         if (taps.Count > 1)
         {
-            averages.Add(taps[taps.Count - 1] - taps[taps.Count - 2]);
+            tapIntervals.Add(taps[taps.Count - 1] - taps[taps.Count - 2]);
         }
         else
         {
@@ -1909,20 +1907,20 @@ public class LevelEditorManager : MonoBehaviour
         }
 
 
-        if (averages.Count == 0)
+        if (tapIntervals.Count == 0)
         {
             tapButtonText.text = 0.ToString();
         }
-        else if (averages.Count > 0 && averages.Count < 24)
+        else if (tapIntervals.Count > 0 && tapIntervals.Count < 24)
         {
             float numADividir = 0;
 
-            foreach (float average in averages)
+            foreach (float interval in tapIntervals)
             {
-                numADividir += average;
+                numADividir += interval;
             }
 
-            tapButtonText.text = (1 / (numADividir / averages.Count) * 60).ToString("F0");
+            tapButtonText.text = (1 / (numADividir / tapIntervals.Count) * 60).ToString("F0");
         }
         else
         {
@@ -1930,16 +1928,16 @@ public class LevelEditorManager : MonoBehaviour
             // From 24 gaps on, the oldest tap and gap are dropped, so the average follows recent
             // taps.
             taps.RemoveAt(0);
-            averages.RemoveAt(0);
+            tapIntervals.RemoveAt(0);
 
             float numADividir = 0;
 
-            foreach (float average in averages)
+            foreach (float interval in tapIntervals)
             {
-                numADividir += average;
+                numADividir += interval;
             }
 
-            tapButtonText.text = (1 / (numADividir / averages.Count) * 60).ToString("F0");
+            tapButtonText.text = (1 / (numADividir / tapIntervals.Count) * 60).ToString("F0");
         }
     }
 
@@ -1963,7 +1961,7 @@ public class LevelEditorManager : MonoBehaviour
         programReset = false;
         tapButtonText.text = LocalizationManager.instance.GetLocalizedValue("editor_tap");
         taps.Clear();
-        averages.Clear();
+        tapIntervals.Clear();
 
     }
 
@@ -2074,17 +2072,17 @@ public class LevelEditorManager : MonoBehaviour
     /// </summary>
     List<FileInfo> SearchFileInfos(Sercheables searchFor)
     {
-        DirectoryInfo levelsDirInfo;
+        DirectoryInfo dirInfo;
         if (searchFor == Sercheables.Levels)
         {
-            levelsDirInfo = new DirectoryInfo(Global.levelsPath);
+            dirInfo = new DirectoryInfo(Global.levelsPath);
         }
         else
         {
-            levelsDirInfo = new DirectoryInfo(Global.musicPath);
+            dirInfo = new DirectoryInfo(Global.musicPath);
         }
 
-        FileInfo[] allFileInfo = levelsDirInfo.GetFiles();
+        FileInfo[] allFileInfo = dirInfo.GetFiles();
         List<FileInfo> fileInfoList = new List<FileInfo>();
 
         foreach (FileInfo fi in allFileInfo)
