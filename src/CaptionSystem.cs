@@ -194,14 +194,13 @@ public class CaptionSystem : MonoBehaviour
         captionText.text = string.Empty;
         captionTitle.text = cap.title;
         captionImage.sprite = cap.image;
-        string localisedText = LocalizationManager.instance.GetLocalizedValue(cap.text);
+        string toWrite = LocalizationManager.instance.GetLocalizedValue(cap.text);
         yield return FadeCanvasGroup(background, 1, 0.3f);
         yield return FadeCanvasGroup(imageAndTextPanel, 1, 0.3f);
 
         yield return new WaitForSecondsRealtime(0.5f);
 
         waitingForE = true;
-        string toWrite = localisedText;
         int textLenght = toWrite.Length;
 
         int counter = 0;
@@ -275,7 +274,7 @@ public class CaptionSystem : MonoBehaviour
         }
         waitingForE = false;
         yield return FadeCanvasGroup(imageAndTextPanel, 0, 0.3f);
-        yield return FadeCanvasGroup(background.GetComponent<CanvasGroup>(), 0, 0.3f);
+        yield return FadeCanvasGroup(background, 0, 0.3f);
         mainPanel.SetActive(false);
         StopAudio();
         active = false;

@@ -7,7 +7,7 @@ using Steamworks;
 
 /// <summary>
 /// Pause menu. The static pause flag is read by other scripts; Time.timeScale is zero while paused,
-/// so fades here use unscaled time.
+/// so the pause and resume music fades use unscaled time.
 /// </summary>
 public class PauseMenuManager : MonoBehaviour
 {
@@ -365,12 +365,12 @@ public class PauseMenuManager : MonoBehaviour
         if (GameManager.actualLevel.type == LevelType._levelEditor)
         {
             returnToLevelEditorSpacer.SetActive(true);
-            returnToLevelEditorPanel.gameObject.SetActive(true);
+            returnToLevelEditorPanel.SetActive(true);
         }
         else
         {
             returnToLevelEditorSpacer.SetActive(false);
-            returnToLevelEditorPanel.gameObject.SetActive(false);
+            returnToLevelEditorPanel.SetActive(false);
         }
         GameManager.OnLevelLoad -= CheckLevelType;
     }

@@ -265,7 +265,7 @@ public class ScoreManager : MonoBehaviour {
 			int score = eachEnemyScore*currentCombo;
 			currentVirtualScore += score;
 			//aprox only for ui
-			currentCompletion.fillAmount = (float)currentScore()/(float)maxScore;
+			currentCompletion.fillAmount = (float)currentScore()/maxScore;
 			AddScoreVisual(enemy, score);
 			//Prevent spam
 			if (addScoreAnimCorou != null) { StopCoroutine(addScoreAnimCorou); }
@@ -439,7 +439,7 @@ public class ScoreManager : MonoBehaviour {
 		//Scale out
 		float count = 0;
 		float length = 0.4f;
-		// Each phase also ends early if a newer reset has cleared the flag.
+		// Each phase also ends early if reaching maxCombo has cleared the flag.
 		while (count < length && resetComboAnimPlaying) {
 			count += Time.deltaTime;
 			comboText.transform.localScale = Vector3.one*((length-count)/length);
@@ -601,8 +601,7 @@ public class ScoreManager : MonoBehaviour {
 	public void PublicLevelCleared(float delay) {
 		Debug.Log("ScoreManager Level Cleared");
 		GameManager.gameIsOver = true;
-		// Makes sure the display score can never exceed maxScore, for example after the cheat
-		// keys.
+		// Makes sure the display score can never exceed maxScore.
 		if (currentVirtualScore > maxVirtualScore) {
 			maxVirtualScore = currentVirtualScore;
 			Debug.LogWarning("maxVirtualScore > currentVirtualScore");
@@ -620,7 +619,7 @@ public class ScoreManager : MonoBehaviour {
 			//Level list
 			if(OnLevelEnd!=null){OnLevelEnd();}
 			//music
-			metronome.GetComponent<MetronomePro>().Stop();
+			metronome.Stop();
 			//Stars victory
 			if (currentScore() >= Global.scoreStars1 && SteamManager.Initialized && SteamAPI.Init()) {
 				string hash = GameManager.actualLevel.hash;
@@ -739,8 +738,8 @@ public class ScoreManager : MonoBehaviour {
 				if (maxStreakReached >= 400) {
 					SteamStats.Instance.SetAchv(SteamEnumAchv.API_achv_destroyer);
 				}
-				// Saves only after the Steam sync has finished, so the save is not written before
-				// the synced data is in place.
+				// Saves only if the Steam sync has finished, so the save is not written before the
+				// synced data is in place.
 				if (SteamSync.syncEnded) {
 					SaveLoad.Save(Global.currentSaveData, Global.saveFilePath);
 				}
