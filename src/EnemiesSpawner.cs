@@ -231,39 +231,38 @@ public class EnemiesSpawner : MonoBehaviour{
         Vector3 spawnPos = new Vector3(grid[4].position.x, grid[4].position.y + 0.25f, grid[4].position.z);
 
         //Instanciar
-        GameObject auxEnemy = ObjectPooler.Spawn(trackerPrefab, spawnPos, Quaternion.Euler(0, 0, 0));
+        GameObject auxTracker = ObjectPooler.Spawn(trackerPrefab, spawnPos, Quaternion.Euler(0, 0, 0));
 
         //Setear valores
-        EnemyTracker auxEnemyScript = auxEnemy.GetComponent<EnemyTracker>();
-        auxEnemyScript.velocityCurve.AddKey(enemyVelocity[0].x, enemyVelocity[0].y);
-        auxEnemyScript.velocityCurve.AddKey(enemyVelocity[1].x, enemyVelocity[1].y);
-        auxEnemyScript.beenTracked = enemiesToTrack;
-        auxEnemyScript.raycastCheck = false;
+        EnemyTracker auxTrackerScript = auxTracker.GetComponent<EnemyTracker>();
+        auxTrackerScript.velocityCurve.AddKey(enemyVelocity[0].x, enemyVelocity[0].y);
+        auxTrackerScript.velocityCurve.AddKey(enemyVelocity[1].x, enemyVelocity[1].y);
+        auxTrackerScript.beenTracked = enemiesToTrack;
+        auxTrackerScript.raycastCheck = false;
 
         // Tracking is on only when the stored preference is the exact string "true".
         if(PlayerPrefs.GetString("depthPerception") == "true")
         {
-            auxEnemyScript.track = true;
+            auxTrackerScript.track = true;
         }
         else
         {
-            auxEnemyScript.track = false;
+            auxTrackerScript.track = false;
         }
 
         // Para no usar raycast mientras que en la lista de enemigos no hay ninguno que se separe,
         // pues de esta forma se evitan errores de detección incorrectos por las partículas de la estela del enemigo
         foreach (Transform enemy in enemiesToTrack)
         {
-            EnemySplitter auxEnemyScript2 = enemy.GetComponent<EnemySplitter>();
-            if (auxEnemyScript2 != null)
+            if (enemy.GetComponent<EnemySplitter>() != null)
             {
-                auxEnemyScript.raycastCheck = true;
+                auxTrackerScript.raycastCheck = true;
                 break;
             }
         }
 
         //Retornar tracker
-        return auxEnemy.transform;
+        return auxTracker.transform;
     }
 
     /// <summary>
@@ -309,14 +308,11 @@ public class EnemiesSpawner : MonoBehaviour{
                 //Limpiar lista
                 lanes.Clear();
 
-                GameObject gameObject1 = ObjectPooler.Spawn(left, origin.position, Quaternion.identity);
-                GameObject gameObject2 = ObjectPooler.Spawn(right, origin.position, Quaternion.identity);
+                GameObject duplicate1 = ObjectPooler.Spawn(left, origin.position, Quaternion.identity);
+                GameObject duplicate2 = ObjectPooler.Spawn(right, origin.position, Quaternion.identity);
 
-                Transform transform1 = gameObject1.transform;
-                Transform transform2 = gameObject2.transform;
-
-                Enemy enemy1 = gameObject1.GetComponent<Enemy>();
-                Enemy enemy2 = gameObject2.GetComponent<Enemy>();
+                Enemy enemy1 = duplicate1.GetComponent<Enemy>();
+                Enemy enemy2 = duplicate2.GetComponent<Enemy>();
 
                 enemy1.scoreManager = scoreManager;
                 enemy1.enemiesSpawner = this;
@@ -325,10 +321,10 @@ public class EnemiesSpawner : MonoBehaviour{
                 enemy2.enemiesSpawner = this;
 
                 //Explicitly setting target lane for duplecates
-                EnemySplitter_Duplicate auxSplitterScript1 = gameObject1.GetComponent<EnemySplitter_Duplicate>();
+                EnemySplitter_Duplicate auxSplitterScript1 = duplicate1.GetComponent<EnemySplitter_Duplicate>();
                 auxSplitterScript1.target = new Vector3(grid[finalLane1 - 1].position.x, grid[finalLane1 - 1].position.y, 0);
 
-                EnemySplitter_Duplicate auxSplitterScript2 = gameObject2.GetComponent<EnemySplitter_Duplicate>();
+                EnemySplitter_Duplicate auxSplitterScript2 = duplicate2.GetComponent<EnemySplitter_Duplicate>();
                 auxSplitterScript2.target = new Vector3(grid[finalLane2 - 1].position.x, grid[finalLane2 - 1].position.y, 0);
 
                 enemy1.lane = finalLane1;
@@ -342,8 +338,8 @@ public class EnemiesSpawner : MonoBehaviour{
                 enemy2.velocityCurve.AddKey(enemyVelocity[1].x, enemyVelocity[1].y);
 
                 //Añadir enemigos spawneados a la currentEnemyList
-                currentEnemies.Add(transform1);
-                currentEnemies.Add(transform2);
+                currentEnemies.Add(duplicate1.transform);
+                currentEnemies.Add(duplicate2.transform);
             }
         } 
     }

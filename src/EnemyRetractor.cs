@@ -137,20 +137,20 @@ public class EnemyRetractor : Enemy
         for (int i = 0; i < 2; i++)
         {
             Transform newOrb = Instantiate(orbPrefab, transform.position, Quaternion.identity, transform);
-            EnemyRetractorOrb retractorScript = newOrb.GetComponent<EnemyRetractorOrb>();
-            retractorScript. grid = enemiesSpawner.grid;
-            retractorScript.enemyRetractor = this;
-            retractorScript.enemiesSpawner = enemiesSpawner;
-            orbList.Add(retractorScript);
+            EnemyRetractorOrb orbScript = newOrb.GetComponent<EnemyRetractorOrb>();
+            orbScript.grid = enemiesSpawner.grid;
+            orbScript.enemyRetractor = this;
+            orbScript.enemiesSpawner = enemiesSpawner;
+            orbList.Add(orbScript);
 
             if(i == 0)
             {
-                retractorScript.Activate(orb1Lane);
+                orbScript.Activate(orb1Lane);
             }
 
             if(i == 1)
             {
-                retractorScript.Activate(orb2Lane);
+                orbScript.Activate(orb2Lane);
             }
         }
     }

@@ -9,8 +9,8 @@ public class EnemySplitter_Duplicate : Enemy
 {
     [SerializeField] private ParticleSystem chunks;
     /// <summary>
-    /// Lerp factor per second; each frame covers this fraction of the remaining gap, so movement
-    /// slows as the piece nears the target.
+    /// Lerp factor per second; each frame covers this times deltaTime of the remaining gap, so
+    /// movement slows as the piece nears the target.
     /// </summary>
     [SerializeField] private float laneSwitchSpeed = 7;
     public Vector3 target;

@@ -58,7 +58,6 @@ public class EnemyTracker : MonoBehaviour, IPooleable{
         if (active) {
             CheckLines(raycastCheck);
         }
-        // Alphas keep updating after deactivation so lanes fade out instead of vanishing.
         UpdateAlphas();
     }
 

@@ -72,7 +72,7 @@ public class Projectile : MonoBehaviour, IPooleable {
 		// lengths 4 sweeps from z 6 over 10 units.
 		float deltaZ = transform.position.z - lastZ;
 		Vector3 origin = new Vector3 (transform.position.x, transform.position.y, transform.position.z - deltaZ - rayCastLengthBackward);
-		if (Physics.SphereCast (origin, rayCastRadius, Vector3.forward, out hit, rayCastLengthBackward + deltaZ + rayCastLengthForward, (int) enemiesLayerMask)) {
+		if (Physics.SphereCast (origin, rayCastRadius, Vector3.forward, out hit, rayCastLengthBackward + deltaZ + rayCastLengthForward, enemiesLayerMask)) {
 			Hit (hit.collider);
 		}
 		lastZ = transform.position.z;
@@ -85,7 +85,7 @@ public class Projectile : MonoBehaviour, IPooleable {
 	/// </summary>
 	private int LaneDecider () {
 		float minDist = 100;
-		// If grid is empty this default lane 4 is returned.
+		// With an empty grid both distances stay 100, so the input lane is returned.
 		int closestTarget = 4;
 		float positionTargetDist = 100;
 		int targetPos = pc.newInputPos;
