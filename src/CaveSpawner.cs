@@ -34,7 +34,7 @@ public class CaveSpawner : MonoBehaviour
         yield return new WaitForSeconds(3);
         float spacer = 10;
 		// Waits until the last intro asteroid has come within the remainder plus 10 units of the
-		// spawner, or until the intro animation is no longer running.
+		// spawner; it does not wait while the intro animation has not started.
 		while (asteroidLastFakeCave.position.z > transform.position.z - introStuff.remainder - spacer && introStuff.asterioidAnimStarted) 
 			{
 				yield return null;

@@ -51,12 +51,8 @@ public class GameSceneSFX : MonoBehaviour {
 
     private float sfxVolume()
     {
-        float finalVolume;
-
         // Unset preferences read as 0, which silences effects until they are saved.
-        finalVolume = PlayerPrefs.GetFloat("MasterVolume") * PlayerPrefs.GetFloat("EffectsVolume");
-
-        return finalVolume;
+        return PlayerPrefs.GetFloat("MasterVolume") * PlayerPrefs.GetFloat("EffectsVolume");
     }
 
     public void HitSound()

@@ -237,7 +237,7 @@ public class IntroStuff : MonoBehaviour
         musicVFX.SetActive(true);
         playerController.InputEnable();
 
-        // IntroEnd runs 5 s after input is enabled, 6 s after the lasers start.
+        // IntroEnd runs 5 s after input is enabled, 6 s after LaserCast is called.
         Invoke(nameof(IntroEnd), 5f);
     }
 

@@ -50,7 +50,7 @@ public class MetronomePro_Player: MonoBehaviour {
 
 	public void StopSong(){
 		// Runs whether or not the song is playing and rewinds to 0, so NextSong and PreviousSong
-		// both just restart from the top.
+		// both just stop the song at its start.
 		StopAllCoroutines();
 		// stop song
 		active = false;

@@ -207,7 +207,7 @@ public class MusicVFX : MonoBehaviour
             lrLeftCenter2.SetPosition(i * 2 + 1, new Vector3(finalPos.x, -finalHeights[i] + height, 1));
         }
 
-        // The right side is mirrored: bucket i is drawn at index pointCount-1-i so the low end
+        // The right side is mirrored: bucket i is drawn at index pointCount-1-i so the high end
         // meets the centre on both sides.
         for (int i = finalHeights.Length - 1; i >= 0; i--)
         {

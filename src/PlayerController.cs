@@ -257,8 +257,8 @@ public class PlayerController : MonoBehaviour
         Vector3 upDir = new Vector3(dir.x / shipCameraTiltForce, 1, 0);
         playerCamera.rotation = Quaternion.Lerp(playerCamera.rotation, Quaternion.LookRotation(lookDir, upDir), shipCameraTiltAcceleration * speedBuffer);
 
-        Vector3 newPos = (transform.position + camPosInitOffset) - playerCamera.position;
-        Vector3 dist = newPos * shipCameraSpeed * Time.deltaTime;
+        Vector3 toTarget = (transform.position + camPosInitOffset) - playerCamera.position;
+        Vector3 dist = toTarget * shipCameraSpeed * Time.deltaTime;
         playerCamera.position += dist;
     }
 

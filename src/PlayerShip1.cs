@@ -71,8 +71,7 @@ public class PlayerShip1 : PlayerShip
     {
         // The current escorts are copied before the list is cleared, so new spawns do not mix with
         // the ones being launched.
-        List<MiniShipStruct> temp = new List<MiniShipStruct>(miniShipList);
-        miniShipListSA = temp;
+        miniShipListSA = new List<MiniShipStruct>(miniShipList);
         yield return null;
         miniShipList.Clear();
 

@@ -38,9 +38,7 @@ public class PlayerShip3 : PlayerShip
 
     private void GenerateProjectiles(Skin skin, int quantity)
     {
-        List<GameObject> tempP = ObjectPooler.CreatePool(proyectile.gameObject, quantity);
-
-        foreach (GameObject go in tempP)
+        foreach (GameObject go in ObjectPooler.CreatePool(proyectile.gameObject, quantity))
             go.GetComponent<Skineable>().SetSkin(skin);
     }
 
@@ -153,8 +151,8 @@ public class PlayerShip3 : PlayerShip
         if (lane == inp)
             return lane;
 
-        float inpOldDist = inputDistance - shortestDistance;
-        if (inpOldDist <= laneLockDecider)
+        float inputExtraDistance = inputDistance - shortestDistance;
+        if (inputExtraDistance <= laneLockDecider)
             return inp;
         return lane;
     }
