@@ -67,7 +67,7 @@ public class Global : MonoBehaviour {
 
         Debug.Log("Globals Set");
 
-        // Runs on every enable of the first instance, so all statics are reset each time.
+        // Runs on every enable of the first instance, so the paths and saves are reset each time.
         // SetGlobals must run first because CheckDirectories reads the paths it sets.
         SetGlobals();
         CheckDirectories();
@@ -104,11 +104,11 @@ public class Global : MonoBehaviour {
         levelsPath = (Directory.GetParent(Application.dataPath)) + "/Levels/";
         musicPath = (Directory.GetParent(Application.dataPath)) + "/Music/";
 
-        Hashtable bestPlays = new Hashtable();
-        Hashtable latestPlays = new Hashtable();
+        Hashtable communityBest = new Hashtable();
+        Hashtable officialBest = new Hashtable();
         // Both saves are built from the same two Hashtable objects.
-        freshSaveData = new SaveData(bestPlays, latestPlays, SkinName.Classic, SkinName.Classic, SkinName.Classic, 0, 0, 0, 0, 0, 0, userID, string.Empty);
-        currentSaveData = new SaveData(bestPlays, latestPlays, SkinName.Classic, SkinName.Classic, SkinName.Classic, 0, 0, 0, 0, 0, 0, userID, string.Empty);
+        freshSaveData = new SaveData(communityBest, officialBest, SkinName.Classic, SkinName.Classic, SkinName.Classic, 0, 0, 0, 0, 0, 0, userID, string.Empty);
+        currentSaveData = new SaveData(communityBest, officialBest, SkinName.Classic, SkinName.Classic, SkinName.Classic, 0, 0, 0, 0, 0, 0, userID, string.Empty);
     }
 
     /// <summary>

@@ -249,7 +249,7 @@ public abstract class LevelLogic
             }
         }
 
-        string caveSpawns = string.Empty;
+        string enemySpawns = string.Empty;
 
         if (level.pulseList.Count > 0)
         {
@@ -257,14 +257,14 @@ public abstract class LevelLogic
             {
                 if (level.pulseList[i].pptList.Count > 0)
                 {
-                    caveSpawns += "\n";
-                    caveSpawns += level.pulseList[i].spawnTick.ToString();
+                    enemySpawns += "\n";
+                    enemySpawns += level.pulseList[i].spawnTick.ToString();
 
                     // Each spawn line lists all 9 lanes; lanes missing from pptList are written
                     // with enemy type 0.
                     Vector2[] fillPPT = new Vector2[9];
 
-                    for (int k = 0; k < 9; k++)
+                    for (int k = 0; k < fillPPT.Length; k++)
                     {
                         fillPPT[k] = new Vector2(k + 1, 0);
                     }
@@ -275,9 +275,9 @@ public abstract class LevelLogic
                         fillPPT[Mathf.RoundToInt(v.x) - 1] = new Vector2(Mathf.RoundToInt(v.x), v.y);
                     }
 
-                    for (int j = 0; j < 9; j++)
+                    for (int j = 0; j < fillPPT.Length; j++)
                     {
-                        caveSpawns += " " + fillPPT[j].x.ToString() + PulseLogic.EnemyTypeDict(Mathf.RoundToInt(fillPPT[j].y));
+                        enemySpawns += " " + fillPPT[j].x.ToString() + PulseLogic.EnemyTypeDict(Mathf.RoundToInt(fillPPT[j].y));
                     }
                 }
             }
@@ -305,6 +305,6 @@ public abstract class LevelLogic
         // Keys must keep this order, since import reads by line number and ignores the key text.
         return "Title: " + level.title + "\nAuthor: " + level.author + "\nSongFile: " + level.songFile + "\nSongName: " + level.songName + "\nSongArtist: " + level.songArtist + "\nDuration: " +
             level.songDuration + "\nBeatDelay: " + level.songBeatDelay + "\nBeatOffset: " + level.songBeatOffset + "\nBPM: " + level.songBPM + "\nDificulty: " + difficulty + "\nCaveSpeed: " + level.caveSpeed + "\nCaveTypes: " +
-            caveTypes + "\nCaveParticles: " + caveParticles + "\nEnemiesSpawn: " + caveSpawns;
+            caveTypes + "\nCaveParticles: " + caveParticles + "\nEnemiesSpawn: " + enemySpawns;
     }
 }

@@ -19,11 +19,11 @@ public class LocalizedText : MonoBehaviour
 
     void SetText()
     {
-        string resPath = LocalizationManager.instance.GetLocalizedValue(key);
+        string localizedValue = LocalizationManager.instance.GetLocalizedValue(key);
         // A missing key yields missing_loc rather than null, so that marker is what gets shown.
-        if (resPath != null)
+        if (localizedValue != null)
         {
-            text.text = resPath;
+            text.text = localizedValue;
         }
 
     }

@@ -69,8 +69,8 @@ public static class SaveLoad
                 }
             }
 
-            // A failed or skipped upload is only logged; the save still fires gameSaved and
-            // returns true.
+            // A failed upload is only logged and a skipped one is silent; the save still fires
+            // gameSaved and returns true.
             if (gameSaved != null)
             {
                 gameSaved.Invoke();

@@ -176,7 +176,7 @@ public class SkinScript : MonoBehaviour
 
     
     /// <summary>
-    /// Unsubscribes after the first load so later saves or loads do not reapply the skins.
+    /// Unsubscribes after the first load so later loads do not reapply the skins.
     /// </summary>
     void DelaySetSkins()
     {

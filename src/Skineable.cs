@@ -68,7 +68,7 @@ public class Skineable : MonoBehaviour
             currentSkin = skin;
             if (Rend_MatList.Count > 0) { foreach (RendAndMat ram in Rend_MatList) { ram.rend.material = SearchMat(ram.mat); } }
 
-            if (Particle_MatList.Count > 0) { foreach (ParticleAndMat ram in Particle_MatList) { ram.part.material = SearchMat(ram.mat); } }
+            if (Particle_MatList.Count > 0) { foreach (ParticleAndMat pam in Particle_MatList) { pam.part.material = SearchMat(pam.mat); } }
 
             // Images take only the colour of the looked-up material, so an image entry must name a
             // material slot; a text-colour slot here falls to the default and gives main1Mat's

@@ -7,7 +7,6 @@ public static class UtilityMethods {
 	    int s = (int)(seconds % 60);
 	    // Minutes are taken modulo 60, so hours wrap: 3725 seconds gives "02:05".
 	    int m = (int)((seconds / 60) % 60);
-	    string secondsString = m.ToString("D2") + ":" + s.ToString("D2");
-	    return secondsString;
+	    return m.ToString("D2") + ":" + s.ToString("D2");
 	}
 }
