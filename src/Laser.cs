@@ -27,7 +27,8 @@ public class Laser : MonoBehaviour, IPooleable
 
     public virtual void OnSpawn()
     {
-        // The first spawn is skipped because Start, which runs after it, does the scan for that use.
+        // The first spawn is skipped because Start, which runs after it, does the scan for that
+        // use.
         if (respawns > 0)
         {
             lr.widthMultiplier = 0f;

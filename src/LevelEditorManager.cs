@@ -577,8 +577,8 @@ public class LevelEditorManager : MonoBehaviour
         float songTimeTextPos = songTimeText.transform.position.x;
 
         // While following the selected tick, the slider is nudged each step when that tick's UI
-        // button drifts past 70 units left of the time text, or left of x = 100. The nudge is proportional to
-        // its x minus 500. At x = 900 the slider gains 0.0004 per step.
+        // button drifts past 70 units left of the time text, or left of x = 100. The nudge is
+        // proportional to its x minus 500. At x = 900 the slider gains 0.0004 per step.
         if (tickUIPrefabDic.ContainsKey(editorSelectedTickNumber) && followSelectedTick)
         {
 
